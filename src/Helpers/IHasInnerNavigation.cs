@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace LandaDex;
+
+public interface IHasInnerNavigation
+{
+    Frame InnerFrame { get; }
+}

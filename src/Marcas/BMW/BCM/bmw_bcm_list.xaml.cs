@@ -1,0 +1,57 @@
+using LandaDex.CoreServices.State;
+using LandaDex.CoreServices.Navigation;
+using LandaDex.Models;
+using MaterialDesignThemes.Wpf;
+using Prism.Ioc;
+using Prism.Regions;
+using System;
+using System.Text.Json;
+using System.Windows.Controls;
+using System.Windows;
+
+namespace LandaDex.Marcas.BMW.BCM
+{
+    public partial class bmw_bcm_list : Page
+    {
+        private readonly IRegionManager _regionManager;
+        private readonly IStateManager _stateManager;
+        private ToggleButtonHelper toggleButtonHelper;
+
+        public bmw_bcm_list(IRegionManager regionManager, IStateManager stateManager)
+        {
+            _regionManager = regionManager ?? throw new ArgumentNullException(nameof(regionManager));
+            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager));
+
+            InitializeComponent();
+
+            toggleButtonHelper = new ToggleButtonHelper();
+        }
+
+        [Obsolete("AppForm legado")]
+        public bmw_bcm_list()
+        {
+            InitializeComponent();
+            toggleButtonHelper = new ToggleButtonHelper();
+        }
+
+        private void OnBCMFRM3Click(object sender, RoutedEventArgs e)
+        {
+            UpdateNavigationState("FRM3");
+            _regionManager?.RequestNavigate("MainRegion", "BMW/BCM/FRM3/Edit");
+        }
+
+        private void UpdateNavigationState(string module)
+        {
+            try
+            {
+                var navState = _stateManager.Navigation;
+                navState.Brand = "BMW";
+                navState.System = "BCM";
+                navState.Module = module;
+                navState.CurrentRoute = $"BMW/BCM/{module}";
+                _stateManager.SetNavigationState(navState);
+            }
+            catch (Exception) { }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using LandaDex.Controls.Form;
+
+namespace LandaDex.Marcas.VAG.ABS
+{
+    /// <summary>
+    /// Interação lógica para ABS_list.xaml
+    /// </summary>
+    public partial class ABS_list : Page
+    {
+        public ABS_list()
+        {
+            InitializeComponent();
+        }
+    }
+}
