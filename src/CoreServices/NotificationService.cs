@@ -1,4 +1,6 @@
 using System;
+using System.Windows;
+using System.Windows.Threading;
 using MaterialDesignThemes.Wpf;
 
 namespace LandaDex.CoreServices
@@ -130,5 +132,14 @@ namespace LandaDex.CoreServices
         {
             _hasShownQuotaWarningToday = false;
         }
+    }
+
+    public enum LoadingOverlayType
+    {
+        Loading,
+        Success,
+        Error,
+        Warning,
+        Info
     }
 }

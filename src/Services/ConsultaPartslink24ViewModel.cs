@@ -11,7 +11,6 @@ using LandaDex.CoreServices;
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
 using LandaDex.CoreServices.Vin;
-using LandaDex.Services.Installation;
 using LandaDex.ViewModels.Shared;
 using Prism.Regions;
 

@@ -2,7 +2,6 @@ using System;
 using LandaDex.CoreServices;
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
-using LandaDex.Services.Installation;
 using LandaDex.ViewModels.Shared;
 using Prism.Regions;
 

@@ -1,6 +1,5 @@
 using LandaDex.CoreServices.Navigation;
 using LandaDex.CoreServices.State;
-using LandaDex.Infrastructure.Logging;
 using LandaDex.Models;
 using Prism.Regions;
 using System;

@@ -7,7 +7,6 @@ using System.Diagnostics;
 using Prism.Regions;
 using LandaDex.CoreServices.Navigation;
 using LandaDex.CoreServices.State;
-using LandaDex.Infrastructure.Logging;
 
 namespace LandaDex.Marcas.MB.ECU
 {

@@ -1,7 +1,6 @@
 using LandaDex.Helpers;
 using LandaDex.CoreServices.Navigation;
 using LandaDex.CoreServices.State;
-using LandaDex.Infrastructure.Logging;
 using LandaDex.Models;
 using System.Diagnostics;
 using System.Linq;

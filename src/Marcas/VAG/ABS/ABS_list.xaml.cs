@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using LandaDex.Controls.Form;
 
 namespace LandaDex.Marcas.VAG.ABS
 {

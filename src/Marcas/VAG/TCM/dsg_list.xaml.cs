@@ -1,8 +1,6 @@
 using LandaDex.CoreServices.Navigation;
 using LandaDex.CoreServices.State;
-using LandaDex.Infrastructure.Logging;
 using LandaDex.Models;
-using LandaDex.Services.File;
 using LandaDex.ViewModels.VAG;
 using Microsoft.Extensions.Configuration;
 using System;

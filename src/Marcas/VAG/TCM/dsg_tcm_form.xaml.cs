@@ -1,5 +1,4 @@
 using LandaDex.CoreServices.Navigation;
-using LandaDex.Infrastructure.Logging;
 using LandaDex.ViewModels.VAG;
 using LandaDex.Models;
 using System.Windows.Media;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using LandaDex.ViewModels;
 using LandaDex.ViewModels.Ford;
-using DryIoc;
 using Prism.DryIoc;
 using Prism.Ioc;
 

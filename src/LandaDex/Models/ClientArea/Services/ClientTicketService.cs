@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Text.Json;
-using LandaDex.CoreServices.Logging;
 using LandaDex.CoreServices;
 using LandaDex.CoreServices.Authentication;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using LandaDex.Models.Tickets;
 using LandaDex.ViewModels.ClientArea;
 
 namespace LandaDex.Views.ClientArea.TicketDetailsControls

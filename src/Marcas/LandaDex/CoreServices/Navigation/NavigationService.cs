@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LandaDex.Common.Extensions;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using LandaDex.Interface;
 
 namespace LandaDex.CoreServices.Navigation
 {

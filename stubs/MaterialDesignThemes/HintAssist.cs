@@ -1,0 +1,15 @@
+// Stand-in for MaterialDesignThemes.Wpf.HintAssist (not served): the hint a TextBox shows while it is empty
+// (drawn by the TextBox template in Themes/MaterialDesignTheme.xaml).
+using System.Windows;
+
+namespace MaterialDesignThemes.Wpf;
+
+public static class HintAssist
+{
+    public static readonly DependencyProperty HintProperty = DependencyProperty.RegisterAttached(
+        "Hint", typeof(object), typeof(HintAssist), new FrameworkPropertyMetadata(null));
+
+    public static object? GetHint(DependencyObject element) => element.GetValue(HintProperty);
+
+    public static void SetHint(DependencyObject element, object? value) => element.SetValue(HintProperty, value);
+}

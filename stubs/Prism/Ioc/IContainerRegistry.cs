@@ -1,0 +1,22 @@
+// Stand-in for Prism.Ioc.IContainerRegistry (Prism is not served): what the App's RegisterTypes calls.
+namespace Prism.Ioc;
+
+public interface IContainerRegistry
+{
+    IContainerRegistry Register(Type from, Type to);
+    IContainerRegistry RegisterSingleton(Type from, Type to);
+    IContainerRegistry RegisterInstance(Type type, object instance);
+
+    /// <summary>Registers a view under the name that IRegionManager.RequestNavigate uses.</summary>
+    IContainerRegistry RegisterForNavigation(Type viewType, string name);
+}
+
+public static class IContainerRegistryExtensions
+{
+    public static IContainerRegistry Register<T>(this IContainerRegistry registry) => registry.Register(typeof(T), typeof(T));
+    public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
+    public static IContainerRegistry RegisterSingleton<T>(this IContainerRegistry registry) => registry.RegisterSingleton(typeof(T), typeof(T));
+    public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
+    public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance) where T : notnull => registry.RegisterInstance(typeof(T), instance);
+    public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string name) => registry.RegisterForNavigation(typeof(TView), name);
+}
