@@ -94,11 +94,11 @@ namespace LandaDex.CoreServices
         /// </summary>
         public static void ShowQuotaWarning(double remaining, double max)
         {
-            Helpers.DebugLogger.Log($"?? ShowQuotaWarning chamado - Restam: {remaining}/{max}");
+            DebugLogger.Log($"?? ShowQuotaWarning chamado - Restam: {remaining}/{max}");
 
             if (_hasShownQuotaWarningToday)
             {
-                Helpers.DebugLogger.Log("?? Aviso de cota baixa já foi exibido hoje. Pulando.");
+                DebugLogger.Log("?? Aviso de cota baixa já foi exibido hoje. Pulando.");
                 return;
             }
 
@@ -107,7 +107,7 @@ namespace LandaDex.CoreServices
                 10
             );
             _hasShownQuotaWarningToday = true;
-            Helpers.DebugLogger.Log("? Aviso de cota baixa exibido com sucesso!");
+            DebugLogger.Log("? Aviso de cota baixa exibido com sucesso!");
         }
 
         /// <summary>
@@ -115,14 +115,14 @@ namespace LandaDex.CoreServices
         /// </summary>
         public static void ShowQuotaExhausted(double max)
         {
-            Helpers.DebugLogger.Log($"?? ShowQuotaExhausted chamado - Max: {max}");
+            DebugLogger.Log($"?? ShowQuotaExhausted chamado - Max: {max}");
 
             ShowError(
                 $"?? Cota esgotada! Limite de {max} requisições atingido. Renova às 00:00.",
                 12
             );
 
-            Helpers.DebugLogger.Log("? Aviso de cota esgotada exibido com sucesso!");
+            DebugLogger.Log("? Aviso de cota esgotada exibido com sucesso!");
         }
 
         /// <summary>

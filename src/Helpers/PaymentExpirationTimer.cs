@@ -112,7 +112,7 @@ namespace LandaDex.Helpers
                 // Log a cada minuto nos últimos 5 minutos
                 if (remaining.TotalSeconds <= 300 && remaining.Seconds == 0)
                 {
-                    Helpers.DebugLogger.Log($"?? {(int)remaining.TotalMinutes} minuto(s) restante(s) para expirar");
+                    CoreServices.DebugLogger.Log($"?? {(int)remaining.TotalMinutes} minuto(s) restante(s) para expirar");
                 }
             }
         }

@@ -55,7 +55,7 @@ namespace LandaDex.Helpers
             _currentAttempts = 0;
             _cts = new CancellationTokenSource();
 
-            Helpers.DebugLogger.Log($"?? Iniciando polling de pagamento (intervalo: {_intervalSeconds}s, max: {_maxAttempts})");
+            CoreServices.DebugLogger.Log($"?? Iniciando polling de pagamento (intervalo: {_intervalSeconds}s, max: {_maxAttempts})");
 
             try
             {
@@ -68,7 +68,7 @@ namespace LandaDex.Helpers
                         // Aguarda intervalo
                         await Task.Delay(TimeSpan.FromSeconds(_intervalSeconds), _cts.Token);
 
-                        Helpers.DebugLogger.Log($"?? Verificando pagamento... (tentativa {_currentAttempts}/{_maxAttempts})");
+                        CoreServices.DebugLogger.Log($"?? Verificando pagamento... (tentativa {_currentAttempts}/{_maxAttempts})");
 
                         // Verifica status
                         var result = await checkStatus();
@@ -79,25 +79,25 @@ namespace LandaDex.Helpers
                         // Para se confirmado
                         if (result != null && result.Paid)
                         {
-                            Helpers.DebugLogger.Log("?? Pagamento confirmado! Parando polling.");
+                            CoreServices.DebugLogger.Log("?? Pagamento confirmado! Parando polling.");
                             break;
                         }
                     }
                     catch (TaskCanceledException)
                     {
-                        Helpers.DebugLogger.Log("?? Polling de pagamento cancelado");
+                        CoreServices.DebugLogger.Log("?? Polling de pagamento cancelado");
                         break;
                     }
                     catch (Exception ex)
                     {
-                        Helpers.DebugLogger.Log($"?? Erro ao verificar status de pagamento: {ex.Message}");
+                        CoreServices.DebugLogger.Log($"?? Erro ao verificar status de pagamento: {ex.Message}");
                         // Continua tentando mesmo com erro
                     }
                 }
 
                 if (_currentAttempts >= _maxAttempts)
                 {
-                    Helpers.DebugLogger.Log($"?? Polling de pagamento timeout após {_maxAttempts} tentativas");
+                    CoreServices.DebugLogger.Log($"?? Polling de pagamento timeout após {_maxAttempts} tentativas");
                 }
             }
             finally
@@ -114,7 +114,7 @@ namespace LandaDex.Helpers
             if (!_isRunning)
                 return;
 
-            Helpers.DebugLogger.Log($"?? Parando polling de pagamento (tentativas realizadas: {_currentAttempts})");
+            CoreServices.DebugLogger.Log($"?? Parando polling de pagamento (tentativas realizadas: {_currentAttempts})");
             
             _cts?.Cancel();
             _isRunning = false;
@@ -130,13 +130,13 @@ namespace LandaDex.Helpers
         {
             try
             {
-                Helpers.DebugLogger.Log("?? Verificando status de pagamento manualmente...");
+                CoreServices.DebugLogger.Log("?? Verificando status de pagamento manualmente...");
                 var result = await checkStatus();
                 return result;
             }
             catch (Exception ex)
             {
-                Helpers.DebugLogger.Log($"? Erro ao verificar status manualmente: {ex.Message}");
+                CoreServices.DebugLogger.Log($"? Erro ao verificar status manualmente: {ex.Message}");
                 return new Models.ClientArea.PaymentStatusResult
                 {
                     Success = false,

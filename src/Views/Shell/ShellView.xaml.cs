@@ -8,6 +8,7 @@ using LandaDex.CoreServices.Navigation;
 using LandaDex.CoreServices.State;
 using LandaDex.Models;
 using LandaDex.ViewModels.Shell;
+using LandaDex.Views.Shared;
 
 namespace LandaDex.Views.Shell
 {
@@ -36,6 +37,9 @@ namespace LandaDex.Views.Shell
             
             // Configurar o sistema de notificações
             NotificationService.Initialize(MainSnackbar.MessageQueue);
+
+            // Barra de navegação acompanha o histórico e o breadcrumb
+            _navigationService.Navigated += OnNavigated;
             
             // Eventos da janela
             Loaded += OnLoaded;
@@ -105,6 +109,35 @@ namespace LandaDex.Views.Shell
             
             // Dispose do ViewModel
             ViewModel?.Dispose();
+        }
+
+        private void OnNavigated(object? sender, NavigatedEventArgs e)
+        {
+            NavigationBar.UpdateNavigationState(_navigationService.CanGoBack, _navigationService.CanGoForward);
+            if (string.IsNullOrEmpty(e.State.Brand))
+                NavigationBar.ClearBreadcrumb();
+            else
+                NavigationBar.UpdateBreadcrumb(e.State.Brand, e.State.System ?? "Modulo");
+        }
+
+        private void NavigationBar_MenuButtonClick(object? sender, MenuButtonClickEventArgs e)
+        {
+            ViewModel?.ToggleNavigationCommand.Execute(null);
+        }
+
+        private void NavigationBar_BackButtonClick(object? sender, BackButtonClickEventArgs e)
+        {
+            _navigationService.NavigateBack();
+        }
+
+        private void NavigationBar_HomeButtonClick(object? sender, HomeButtonClickEventArgs e)
+        {
+            _navigationService.NavigateToHome();
+        }
+
+        private void NavigationBar_ForwardButtonClick(object? sender, ForwardButtonClickEventArgs e)
+        {
+            _navigationService.NavigateForward();
         }
 
         /// <summary>

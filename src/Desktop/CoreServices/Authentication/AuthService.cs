@@ -4,7 +4,7 @@ namespace LandaDex.CoreServices.Authentication
     public class AuthService:IAuthService
     {
         private static readonly string BASE_URL=AppConfig.ApiV1BaseUrl;private AuthState _currentState;private readonly HttpClient _httpClient;public AuthState CurrentState=>_currentState;public bool IsAuthenticated=>_currentState.IsAuthenticated;public string UserEmail=>_currentState.Email;public string UserName=>_currentState.Name;public bool ConsultaVinKolhosnikiAllowed=>_currentState.ConsultaVinKolhosnikiAllowed;public bool ConsultaVinPartslink24Allowed=>_currentState.ConsultaVinPartslink24Allowed;public static Models.UserData CachedUserData{get;private set;}
-        public event EventHandler<AuthStateChangedEventArgs>AuthStateChanged;public AuthService(){_currentState=new AuthState{IsAuthenticated=false};_httpClient=new HttpClient();_httpClient.Timeout=TimeSpan.FromSeconds(30);}
+        public event EventHandler<AuthStateChangedEventArgs>AuthStateChanged;private readonly State.IStateManager _stateManager;public AuthService(State.IStateManager stateManager){_stateManager=stateManager;_currentState=new AuthState{IsAuthenticated=false};_httpClient=new HttpClient();_httpClient.Timeout=TimeSpan.FromSeconds(30);}
         public async Task<AuthResult>CheckAuthenticationAsync(){try{var accessToken=Models.SecureTokenManager.GetAccessToken();var refreshToken=Models.SecureTokenManager.GetRefreshToken();if(string.IsNullOrWhiteSpace(accessToken)&&string.IsNullOrWhiteSpace(refreshToken))return AuthResult.CreateError("Token nao encontrado",AuthErrorType.NoToken);if(string.IsNullOrWhiteSpace(accessToken)&&!string.IsNullOrWhiteSpace(refreshToken)){var rr=await RefreshTokenAsync();if(rr.Success)return rr;if(rr.ErrorType==AuthErrorType.ServerBindingLost)return rr;Models.SecureTokenManager.ClearAllTokens();return AuthResult.CreateError("Sessao expirada. Faca login novamente.",AuthErrorType.ExpiredToken);}
         ReleaseDiagnostics.Separator("CHECK AUTHENTICATION - VALIDANDO SESSAO");ReleaseDiagnostics.Log("Token encontrado localmente - validando no servidor...");var result=await ValidateSessionAsync();ReleaseDiagnostics.Log($"Validacao concluida - Success: {result.Success}");ReleaseDiagnostics.Log($"ErrorType: {result.ErrorType}");ReleaseDiagnostics.Log("ErrorMessage: " + (result.ErrorMessage ?? "NULL"));
         if(result.Success){ReleaseDiagnostics.Success("SESSAO VALIDA - Usuario autenticado com sucesso");return result;}
@@ -153,7 +153,7 @@ namespace LandaDex.CoreServices.Authentication
         }
 
         private void UpdateAuthState(AuthState newState){var oldState=_currentState;_currentState=newState;OnAuthStateChanged(oldState,newState);}
-        private void OnAuthStateChanged(AuthState oldState,AuthState newState){AuthStateChanged?.Invoke(this,new AuthStateChangedEventArgs(oldState,newState));}
+        private void OnAuthStateChanged(AuthState oldState,AuthState newState){_stateManager.SetAuthState(newState);AuthStateChanged?.Invoke(this,new AuthStateChangedEventArgs(oldState,newState));}
         private string ExtractEmailFromToken(string token)
         {
             try

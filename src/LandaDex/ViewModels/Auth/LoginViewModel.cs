@@ -230,6 +230,7 @@ namespace LandaDex.ViewModels.Auth
 
                         // Usuario clicou em "Ativar nesta maquina" - chamar RegisterMachineIdAsync
                         var registerResult = await AuthService.RegisterMachineIdAsync(Email);
+                        LoadingService.Instance.HideLoading();
 
                         if (registerResult.Success)
                         {
@@ -424,8 +425,8 @@ namespace LandaDex.ViewModels.Auth
                 // Verificar se é uma mensagem técnica que precisa ser amigável
                 var technicalKeywords = new[]
                 {
-                    "Credenciais inválidas",
-                    "Email e senha são obrigatórios"
+                    "Credenciais invalidas",
+                    "Email e senha sao obrigatorios"
                 };
 
                 var errorMsg = result.ErrorMessage.ToLower();

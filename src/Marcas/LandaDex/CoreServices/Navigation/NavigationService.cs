@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using Prism.Ioc;
 
 namespace LandaDex.CoreServices.Navigation
 {
@@ -12,6 +13,8 @@ namespace LandaDex.CoreServices.Navigation
     public class NavigationService : INavigationService
     {
         private Frame _mainFrame;
+        private readonly IContainerProvider _container;
+        private Page? _pageNavigatedHere;
         private NavigationState _currentState;
         private readonly Dictionary<string, Type> _routeRegistry;
         private readonly List<NavigationItem> _favorites;
@@ -61,8 +64,9 @@ namespace LandaDex.CoreServices.Navigation
         /// <summary>
         /// سازنده NavigationService
         /// </summary>
-        public NavigationService()
+        public NavigationService(IContainerProvider container)
         {
+            _container = container;
             _currentState = new NavigationState();
             _routeRegistry = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
             _favorites = new List<NavigationItem>();
@@ -183,7 +187,7 @@ namespace LandaDex.CoreServices.Navigation
                     {
                         try
                         {
-                            page = Activator.CreateInstance(pageType) as Page;
+                            page = _container.Resolve(pageType) as Page;
                         }
                         catch (Exception)
                         {
@@ -194,6 +198,7 @@ namespace LandaDex.CoreServices.Navigation
                     if (page == null)
                         throw new InvalidOperationException($"Failed to create instance of {pageType.Name}");
 
+                    _pageNavigatedHere = page;
                     _mainFrame.Navigate(page);
                 }
                 else
@@ -261,6 +266,7 @@ namespace LandaDex.CoreServices.Navigation
                 _currentState.ForwardStack.Clear();
 
                 // مستقیم Navigate کن
+                _pageNavigatedHere = page;
                 _mainFrame.Navigate(page);
 
                 // update state برای بعدها
@@ -428,9 +434,10 @@ namespace LandaDex.CoreServices.Navigation
                 // Try to navigate to page
                 if (_routeRegistry.TryGetValue(route, out var pageType))
                 {
-                    var page = Activator.CreateInstance(pageType) as Page;
+                    var page = _container.Resolve(pageType) as Page;
                     if (page != null)
                     {
+                        _pageNavigatedHere = page;
                         _mainFrame.Navigate(page);
                     }
                 }
@@ -523,6 +530,19 @@ namespace LandaDex.CoreServices.Navigation
         /// </summary>
         private void OnFrameNavigated(object sender, NavigationEventArgs e)
         {
+            // Página aberta pela região do Prism (RequestNavigate): registrar no mesmo histórico
+            if (ReferenceEquals(e.Content, _pageNavigatedHere) || e.Content == null)
+                return;
+
+            var route = _routeRegistry.FirstOrDefault(r => r.Value == e.Content.GetType()).Key;
+            if (route == null || route == _currentState.CurrentRoute)
+                return;
+
+            if (!string.IsNullOrEmpty(_currentState.CurrentRoute))
+                _currentState.BackStack.Push(_currentState.CurrentRoute);
+            _currentState.ForwardStack.Clear();
+            ParseRoute(route);
+            AddToRecent(route);
         }
 
         /// <summary>

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Text.Json;
+
+namespace LandaDex.CoreServices
+{
+    /// <summary>
+    /// Configuração da aplicação. O endereço da API vem de appsettings.json e pode ser
+    /// sobreposto pela variável de ambiente LANDADEX_API_BASE_URL (lida a cada acesso).
+    /// </summary>
+    public static class AppConfig
+    {
+        private const string ApiBaseUrlVariable = "LANDADEX_API_BASE_URL";
+
+        private static readonly Lazy<JsonElement> Settings = new(() =>
+            JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"))).RootElement);
+
+        /// <summary>Endereço base da API (sem barra final)</summary>
+        public static string ApiBaseUrl =>
+            (Environment.GetEnvironmentVariable(ApiBaseUrlVariable) ?? GetSetting("ApiBaseUrl")).TrimEnd('/');
+
+        /// <summary>Endereço base da API v1</summary>
+        public static string ApiV1BaseUrl => ApiBaseUrl + "/api/v1";
+
+        /// <summary>Nome do ambiente configurado</summary>
+        public static string EnvironmentName => GetSetting("EnvironmentName");
+
+        /// <summary>Lê um valor de appsettings.json</summary>
+        public static string GetSetting(string name) => Settings.Value.GetProperty(name).GetString() ?? string.Empty;
+
+        /// <summary>
+        /// Endpoints completos usados fora dos serviços da área do cliente
+        /// </summary>
+        public static class Endpoints
+        {
+            public static string MaintenanceStatus => ApiV1BaseUrl + "/maintenance/status/";
+            public static string AuthConsultaVinAllowed => ApiV1BaseUrl + "/auth/consulta-vin-allowed/";
+            public static string UserData => ApiV1BaseUrl + "/client/user-data/";
+            public static string RequiredVersion => ApiV1BaseUrl + "/version/";
+        }
+    }
+}
