@@ -27,6 +27,12 @@ namespace LandaDex
             containerRegistry.RegisterSingleton<INavigationService, NavigationService>();
             containerRegistry.RegisterSingleton<IDialogService, DialogService>();
 
+            // Área do cliente
+
+            // Arquivos das marcas
+
+            // Consulta VIN
+
             // Rotas de navegação (região "MainRegion")
             foreach (var route in RouteRegistry.GetAllRoutes())
                 containerRegistry.RegisterForNavigation(route.Value, route.Key);
