@@ -73,7 +73,7 @@ namespace LandaDex.ViewModels.Shell
         private void Navigate(string route)
         {
             IsNavigationVisible = false;
-            NavigationService.NavigateTo(route);
+            _regionManager.RequestNavigate("MainRegion", route);
         }
 
         private async Task LogoutAsync()

@@ -1,5 +1,7 @@
 // Stand-in for Prism's DryIoc container extension (Prism and DryIoc are not served): hands registrations on to
-// Microsoft.Extensions.DependencyInjection; types that were never registered are built with ActivatorUtilities.
+// Microsoft.Extensions.DependencyInjection; types that were never registered are built with ActivatorUtilities. A view
+// registered with a view model gets it as DataContext when it is built without one.
+using System.Windows;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Prism.Ioc;
@@ -8,6 +10,7 @@ public class ContainerExtension : IContainerRegistry, IContainerProvider
 {
     private readonly ServiceCollection _services = new();
     private readonly Dictionary<string, Type> _navigationTargets = new();
+    private readonly Dictionary<Type, Type> _viewModels = new();
     private ServiceProvider? _provider;
 
     public IContainerRegistry Register(Type from, Type to)
@@ -34,12 +37,21 @@ public class ContainerExtension : IContainerRegistry, IContainerProvider
         return this;
     }
 
+    public IContainerRegistry RegisterForNavigation(Type viewType, Type viewModelType, string name)
+    {
+        _viewModels[viewType] = viewModelType;
+        return RegisterForNavigation(viewType, name);
+    }
+
     /// <summary>The view type registered under a navigation name, or null.</summary>
     public Type? GetNavigationTarget(string name) => _navigationTargets.GetValueOrDefault(name);
 
     public object Resolve(Type type)
     {
         _provider ??= _services.BuildServiceProvider();
-        return _provider.GetService(type) ?? ActivatorUtilities.CreateInstance(_provider, type);
+        var instance = _provider.GetService(type) ?? ActivatorUtilities.CreateInstance(_provider, type);
+        if (_viewModels.TryGetValue(type, out var viewModelType) && instance is FrameworkElement { DataContext: null } view)
+            view.DataContext = Resolve(viewModelType);
+        return instance;
     }
 }

@@ -9,6 +9,9 @@ public interface IContainerRegistry
 
     /// <summary>Registers a view under the name that IRegionManager.RequestNavigate uses.</summary>
     IContainerRegistry RegisterForNavigation(Type viewType, string name);
+
+    /// <summary>Registers a view for navigation with the view model that becomes its DataContext when it is built.</summary>
+    IContainerRegistry RegisterForNavigation(Type viewType, Type viewModelType, string name);
 }
 
 public static class IContainerRegistryExtensions
@@ -19,4 +22,5 @@ public static class IContainerRegistryExtensions
     public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
     public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance) where T : notnull => registry.RegisterInstance(typeof(T), instance);
     public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string name) => registry.RegisterForNavigation(typeof(TView), name);
+    public static IContainerRegistry RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry, string name) => registry.RegisterForNavigation(typeof(TView), typeof(TViewModel), name);
 }
