@@ -1,6 +1,8 @@
 // Stand-in for Prism's DryIoc container extension (Prism and DryIoc are not served): hands registrations on to
-// Microsoft.Extensions.DependencyInjection; types that were never registered are built with ActivatorUtilities. A view
-// registered with a view model gets it as DataContext when it is built without one.
+// Microsoft.Extensions.DependencyInjection; a concrete type that was never registered is built through its constructor
+// with the most resolvable parameters, building unregistered concrete parameter types the same way. A view registered
+// with a view model gets it as DataContext when it is built without one.
+using System.Reflection;
 using System.Windows;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -49,9 +51,30 @@ public class ContainerExtension : IContainerRegistry, IContainerProvider
     public object Resolve(Type type)
     {
         _provider ??= _services.BuildServiceProvider();
-        var instance = _provider.GetService(type) ?? ActivatorUtilities.CreateInstance(_provider, type);
+        var instance = _provider.GetService(type) ?? Construct(type);
         if (_viewModels.TryGetValue(type, out var viewModelType) && instance is FrameworkElement { DataContext: null } view)
             view.DataContext = Resolve(viewModelType);
         return instance;
+    }
+
+    private object Construct(Type type)
+    {
+        var constructor = type.GetConstructors()
+            .Where(c => c.GetParameters().All(p => CanResolve(p, new HashSet<Type> { type })))
+            .OrderByDescending(c => c.GetParameters().Length)
+            .FirstOrDefault() ?? throw new InvalidOperationException($"No constructor of {type} can be resolved.");
+        return constructor.Invoke(constructor.GetParameters()
+            .Select(p => IsRegistered(p.ParameterType) || !p.HasDefaultValue ? Resolve(p.ParameterType) : p.DefaultValue)
+            .ToArray());
+    }
+
+    private bool IsRegistered(Type type) => _provider!.GetRequiredService<IServiceProviderIsService>().IsService(type);
+
+    private bool CanResolve(ParameterInfo parameter, HashSet<Type> building)
+    {
+        var type = parameter.ParameterType;
+        return IsRegistered(type) || parameter.HasDefaultValue
+            || (type.IsClass && !type.IsAbstract && type != typeof(string) && building.Add(type)
+                && type.GetConstructors().Any(c => c.GetParameters().All(p => CanResolve(p, new HashSet<Type>(building)))));
     }
 }
