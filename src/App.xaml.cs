@@ -32,6 +32,13 @@ namespace LandaDex
             // Arquivos das marcas
 
             // Consulta VIN
+            containerRegistry.RegisterSingleton<CoreServices.Vin.IPartslink24Service, CoreServices.Vin.Partslink24Service>();
+            containerRegistry.RegisterSingleton<CoreServices.Vin.IKolhosnikiService, CoreServices.Vin.KolhosnikiService>();
+            containerRegistry.RegisterSingleton<CoreServices.Vin.IKeplacaService, CoreServices.Vin.KeplacaService>();
+            containerRegistry.Register<ViewModels.Consulta.ConsultaVinViewModel>();
+            containerRegistry.Register<ViewModels.Consulta.ConsultaPartslink24ViewModel>();
+            containerRegistry.Register<ViewModels.Consulta.ConsultaVinGmViewModel>();
+            containerRegistry.Register<ViewModels.Consulta.ConsultaViewModel>();
 
             // Rotas de navegação (região "MainRegion")
             foreach (var route in RouteRegistry.GetAllRoutes())

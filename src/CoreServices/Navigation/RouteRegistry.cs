@@ -24,6 +24,7 @@ using LandaDex.Views.Auth;
 using LandaDex.Views.ClientArea;
 using LandaDex.Views.ClientArea.Tickets;
 using LandaDex.Views.ClientArea.Profile;
+using LandaDex.Views.Consulta;
 
 namespace LandaDex.CoreServices.Navigation
 {
@@ -54,6 +55,7 @@ namespace LandaDex.CoreServices.Navigation
             RegisterFordRoutes();
             RegisterVolvoRoutes();
             RegisterClientAreaRoutes();
+            RegisterConsultaRoutes();
 
             _isInitialized = true;
         }
@@ -240,6 +242,15 @@ namespace LandaDex.CoreServices.Navigation
             
             // Client Area - Services Shop
             RegisterRoute("ClientArea/ServicesShop", typeof(ServicesShop));
+        }
+
+        private static void RegisterConsultaRoutes()
+        {
+            // Consulta VIN - Multimarca (Partslink24) e GM (Keplaca)
+            RegisterRoute("Consulta/VIN", typeof(ConsultaVinView));
+
+            // Consulta VIN - Kolhosniki
+            RegisterRoute("Consulta/Kolhosniki", typeof(ConsultaView));
         }
 
         /// <summary>
