@@ -5,19 +5,16 @@ using System.Text.Json;
 namespace LandaDex.CoreServices
 {
     /// <summary>
-    /// Configuração da aplicação. O endereço da API vem de appsettings.json e pode ser
-    /// sobreposto pela variável de ambiente LANDADEX_API_BASE_URL (lida a cada acesso).
+    /// Configuração da aplicação, lida de appsettings.json; a variável de ambiente
+    /// LANDADEX_&lt;NOME EM MAIUSCULAS&gt; sobrepõe cada valor (lida a cada acesso), ex.: LANDADEX_APIBASEURL.
     /// </summary>
     public static class AppConfig
     {
-        private const string ApiBaseUrlVariable = "LANDADEX_API_BASE_URL";
-
         private static readonly Lazy<JsonElement> Settings = new(() =>
             JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"))).RootElement);
 
         /// <summary>Endereço base da API (sem barra final)</summary>
-        public static string ApiBaseUrl =>
-            (Environment.GetEnvironmentVariable(ApiBaseUrlVariable) ?? GetSetting("ApiBaseUrl")).TrimEnd('/');
+        public static string ApiBaseUrl => GetSetting("ApiBaseUrl").TrimEnd('/');
 
         /// <summary>Endereço base da API v1</summary>
         public static string ApiV1BaseUrl => ApiBaseUrl + "/api/v1";
@@ -25,8 +22,10 @@ namespace LandaDex.CoreServices
         /// <summary>Nome do ambiente configurado</summary>
         public static string EnvironmentName => GetSetting("EnvironmentName");
 
-        /// <summary>Lê um valor de appsettings.json</summary>
-        public static string GetSetting(string name) => Settings.Value.GetProperty(name).GetString() ?? string.Empty;
+        /// <summary>Lê um valor de configuração</summary>
+        public static string GetSetting(string name) =>
+            Environment.GetEnvironmentVariable("LANDADEX_" + name.ToUpperInvariant())
+            ?? Settings.Value.GetProperty(name).GetString() ?? string.Empty;
 
         /// <summary>
         /// Endpoints completos usados fora dos serviços da área do cliente

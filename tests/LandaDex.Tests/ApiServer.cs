@@ -19,7 +19,7 @@ public sealed class ApiServer : IAsyncLifetime
     {
         _app = LandaDexApiHost.Build(0);
         await _app.StartAsync();
-        Environment.SetEnvironmentVariable("LANDADEX_API_BASE_URL", _app.Urls.First());
+        Environment.SetEnvironmentVariable("LANDADEX_APIBASEURL", _app.Urls.First());
         Store = _app.Services.GetRequiredService<ApiStore>();
     }
 
