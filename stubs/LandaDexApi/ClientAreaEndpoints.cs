@@ -26,7 +26,7 @@ internal static class ClientAreaEndpoints
         client.MapGet("/profile/", (HttpContext context) =>
             Results.Json(new { success = true, data = Http.AccountOf(context).Profile }));
 
-        // ClientProfileService sends its fields as the JSON array of {key, value}; forms and JSON objects work too.
+        // ClientProfileService sends its fields as a form; JSON objects work too.
         client.MapPost("/profile/update/", async (HttpContext context) =>
         {
             var fields = await Http.ReadFields(context.Request);

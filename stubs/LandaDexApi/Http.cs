@@ -2,8 +2,7 @@ using System.Text.Json;
 
 namespace LandaDexApi;
 
-/// <summary>Request fields as sent by the program, whatever the body: form, JSON object, or the JSON array of
-/// {key, value} that ClientApiService makes of a List&lt;KeyValuePair&lt;string, string&gt;&gt;.</summary>
+/// <summary>Request fields as sent by the program, whatever the body: form or JSON object.</summary>
 internal sealed class Fields(List<KeyValuePair<string, string>> pairs)
 {
     /// <summary>The last value sent under <paramref name="key"/>, trimmed; null when absent or blank.</summary>
@@ -63,10 +62,6 @@ internal static class Http
             if (root.ValueKind == JsonValueKind.Object)
                 foreach (var property in root.EnumerateObject())
                     Add(property.Name, property.Value);
-            else if (root.ValueKind == JsonValueKind.Array)
-                foreach (var item in root.EnumerateArray())
-                    if (item.ValueKind == JsonValueKind.Object && item.TryGetProperty("key", out var key) && item.TryGetProperty("value", out var value))
-                        Add(key.GetString() ?? "", value);
         }
         return new Fields(pairs);
 

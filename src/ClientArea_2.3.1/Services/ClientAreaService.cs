@@ -21,7 +21,7 @@ namespace LandaDex.Models.ClientArea.Services
         private readonly ClientSupportService _supportService;
         private readonly ClientTicketDetailService _ticketDetailService;
         private readonly LandaDex.CoreServices.Authentication.IAuthService _mainAuthService;
-        private ApiService _mainApiService;
+        private ClientApiService _mainApiService;
         private bool _isInitialized = false;
         private ClientUserProfile _currentUser;
         private ClientAreaStatus _AreaStatus;
@@ -109,7 +109,7 @@ namespace LandaDex.Models.ClientArea.Services
         /// </summary>
         /// <param name="mainApiService">Servi?o de API do desktop</param>
         /// <returns>True se inicializado com sucesso</returns>
-        public async Task<bool> InitializeAsync(ApiService mainApiService)
+        public async Task<bool> InitializeAsync(ClientApiService mainApiService)
         {
             using var profiler = PerformanceProfiler.Start("ClientAreaService.InitializeAsync", true);
             try

@@ -23,7 +23,7 @@ namespace LandaDex.ViewModels.ClientArea
         #region Fields
 
         private readonly IRegionManager _regionManager;
-        private readonly ApiService _apiService;
+        private readonly ClientApiService _apiService;
 
         private ObservableCollection<ClientTicket>? _recentTickets;
         private ObservableCollection<ClientService>? _popularServices;
@@ -164,7 +164,7 @@ namespace LandaDex.ViewModels.ClientArea
             IAuthService authService,
             INavigationService navigationService,
             IRegionManager regionManager,
-            ApiService apiService,
+            ClientApiService apiService,
             ClientAreaService clientAreaService)
             : base(authService, navigationService, clientAreaService)
         {
@@ -286,7 +286,7 @@ namespace LandaDex.ViewModels.ClientArea
                     page: CurrentPage,
                     pageSize: PageSize,
                     status: null,
-                    priority: null
+                    search: null
                 );
 
                 profiler.Checkpoint("API GetMyTicketsAsync");

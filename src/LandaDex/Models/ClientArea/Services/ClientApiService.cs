@@ -49,6 +49,11 @@ namespace LandaDex.Models.ClientArea.Services
         }
 
         /// <summary>
+        /// URL base da API
+        /// </summary>
+        public string BaseUrl => _baseUrl;
+
+        /// <summary>
         /// Define o token de autenticação
         /// </summary>
         public void SetAuthToken(string token)

@@ -123,7 +123,7 @@ namespace LandaDex.Models.ClientArea.Services
                     }
                 }
 
-                var response = await _apiService.PostAsync<ClientApiResponse<object>>(endpoint, formData);
+                var response = await _apiService.PostAsync<ClientApiResponse<object>>(endpoint, new FormUrlEncodedContent(formData));
                 
                 // IMPORTANTE: ClientApiResponse usa "Success" (PascalCase), n?o "success"
                 if (response?.Success == true)

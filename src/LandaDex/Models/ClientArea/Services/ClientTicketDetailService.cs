@@ -130,7 +130,7 @@ namespace LandaDex.Models.ClientArea.Services
                     new("is_internal", request.IsInternal.ToString().ToLower())
                 };
 
-                var response = await _apiService.PostAsync<object>(endpoint, content);
+                var response = await _apiService.PostAsync<object>(endpoint, new FormUrlEncodedContent(content));
                 var jsonElement = (JsonElement)response;
 
                 if (jsonElement.TryGetProperty("success", out var successElement) && 

@@ -291,6 +291,8 @@ namespace LandaDex.Models.ClientArea.Services
                     return ClientTicketStatus.InProgress;
                 case "FINALIZADO":
                     return ClientTicketStatus.Resolved;
+                case "FECHADO":
+                    return ClientTicketStatus.Closed;
                 case "CANCELADO":
                     return ClientTicketStatus.Cancelled;
                 default:

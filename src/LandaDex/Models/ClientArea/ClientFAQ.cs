@@ -1,0 +1,9 @@
+namespace LandaDex.Models.ClientArea
+{
+    /// <summary>
+    /// Pergunta frequente
+    /// </summary>
+    public class ClientFAQ
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandaDex.Models.ClientArea
+{
+    /// <summary>
+    /// Artigo de ajuda
+    /// </summary>
+    public class ClientHelpArticle
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandaDex.Models.ClientArea
+{
+    /// <summary>
+    /// Manutenção programada
+    /// </summary>
+    public class ClientMaintenanceSchedule
+    {
+    }
+}
