@@ -28,6 +28,14 @@ namespace LandaDex
             containerRegistry.RegisterSingleton<IDialogService, DialogService>();
 
             // Área do cliente
+            containerRegistry.RegisterSingleton<Models.ClientArea.Services.ClientLoggingService>();
+            containerRegistry.RegisterSingleton<Models.ClientArea.Services.ClientApiService>();
+            containerRegistry.RegisterSingleton<Models.ClientArea.Services.ClientAreaService>();
+            containerRegistry.Register<ViewModels.ClientArea.ClientTicketListViewModel>();
+            containerRegistry.RegisterForNavigation<Views.ClientArea.ClientDashboard, ViewModels.ClientArea.ClientDashboardViewModel>("ClientArea/Dashboard");
+            containerRegistry.RegisterForNavigation<Views.ClientArea.CreateTicket, ViewModels.ClientArea.CreateTicketViewModel>("ClientArea/Tickets/Create");
+            containerRegistry.RegisterForNavigation<Views.ClientArea.TicketDetails, ViewModels.ClientArea.TicketDetailViewModel>("ClientArea/Tickets/Details");
+            containerRegistry.RegisterForNavigation<Views.ClientArea.Profile.UserProfile, ViewModels.ClientArea.UserProfileViewModel>("ClientArea/Profile");
 
             // Arquivos das marcas
 

@@ -20,6 +20,7 @@ namespace LandaDex.Converters
                     ClientTicketStatus.Resolved => "FINALIZADO",
                     ClientTicketStatus.Closed => "FECHADO",
                     ClientTicketStatus.Cancelled => "CANCELADO",
+                    ClientTicketStatus.All => "TODOS",
                     _ => "ABERTO"
                 };
             }

@@ -31,16 +31,13 @@ public static class TicketStatus
     public static string PriorityEnumName(string priority) => PriorityEnumNames.GetValueOrDefault(priority, "Normal");
 
     /// <summary>
-    /// The status a ?status= filter asks for: a server status or a ClientTicketStatus name in any case (the program
-    /// sends both); null for no filter ("" or "all"). An unknown value is returned as is and so matches nothing.
+    /// The status a ?status= filter asks for: a server status in any case; null for no filter ("" or "all"). Anything
+    /// else (a ClientTicketStatus name, say) is returned as is and so matches nothing, as on the real server.
     /// </summary>
     public static string? FromFilter(string? value)
     {
         if (string.IsNullOrWhiteSpace(value) || value.Equals("all", StringComparison.OrdinalIgnoreCase))
             return null;
-        var upper = value.Trim().ToUpperInvariant();
-        if (EnumNames.ContainsKey(upper))
-            return upper;
-        return EnumNames.FirstOrDefault(p => p.Value.Equals(upper, StringComparison.OrdinalIgnoreCase)).Key ?? upper;
+        return value.Trim().ToUpperInvariant();
     }
 }

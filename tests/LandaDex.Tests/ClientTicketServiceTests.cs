@@ -50,6 +50,8 @@ public class ClientTicketServiceTests
         Assert.Contains(open, t => t.Id == 1);
         Assert.DoesNotContain(open, t => t.Id == 2);
         Assert.All(open, t => Assert.Equal(ClientTicketStatus.Open, t.Status));
+        var byStatus = await area.Tickets.GetTicketsByStatusAsync(ClientTicketStatus.Open, 1, 100);
+        Assert.Equal(open.Select(t => t.Id), byStatus.Select(t => t.Id));
 
         Assert.Equal(mine!.Id, Assert.Single(await area.Tickets.GetMyTicketsAsync(1, 20, search: word)).Id);
         Assert.Equal(mine.Id, Assert.Single(await area.Tickets.SearchTicketsAsync(word)).Id);

@@ -7,11 +7,13 @@ using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.Navigation;
 using LandaDex.Models.ClientArea;
 using LandaDex.Models.ClientArea.Services;
+using Prism.Regions;
 
 namespace LandaDex.ViewModels.ClientArea
 {
     public class ClientTicketListViewModel : ClientBaseViewModel
     {
+        private readonly IRegionManager _regionManager;
         private ObservableCollection<ClientTicket> _tickets;
         private ClientTicket _selectedTicket;
         private ClientTicketStatus _selectedStatus;
@@ -100,9 +102,11 @@ namespace LandaDex.ViewModels.ClientArea
         public ClientTicketListViewModel(
             IAuthService authService,
             INavigationService navigationService,
+            IRegionManager regionManager,
             ClientAreaService clientAreaService)
             : base(authService, navigationService, clientAreaService)
         {
+            _regionManager = regionManager ?? throw new ArgumentNullException(nameof(regionManager));
             Tickets = new ObservableCollection<ClientTicket>();
             Stats = new ClientTicketStats();
         }
@@ -123,12 +127,11 @@ namespace LandaDex.ViewModels.ClientArea
         {
             try
             {
-                var status = SelectedStatus != ClientTicketStatus.Open ? SelectedStatus.ToString().ToUpper() : null;
+                var status = SelectedStatus != ClientTicketStatus.All ? _clientAreaService.Tickets.ConvertTicketStatusToString(SelectedStatus) : null;
                 var searchTerm = string.IsNullOrWhiteSpace(SearchTerm) ? null : SearchTerm;
                 var tickets = await _clientAreaService.Tickets.GetMyTicketsAsync(CurrentPage, PageSize, status, searchTerm);
                 
-                if (CurrentPage == 1)
-                    Tickets.Clear();
+                Tickets.Clear();
 
                 foreach (var ticket in tickets)
                 {
@@ -168,6 +171,7 @@ namespace LandaDex.ViewModels.ClientArea
             try
             {
                 ShowSuccess("Navegando para criacao de ticket...");
+                _regionManager.RequestNavigate("MainRegion", "ClientArea/Tickets/Create");
             }
             catch (Exception ex)
             {
@@ -186,6 +190,7 @@ namespace LandaDex.ViewModels.ClientArea
                 }
 
                 ShowSuccess($"Visualizando ticket: {SelectedTicket.Id}");
+                _regionManager.RequestNavigate("MainRegion", "ClientArea/Tickets/Details", new NavigationParameters { { "TicketId", SelectedTicket.Id } });
             }
             catch (Exception ex)
             {
@@ -270,7 +275,7 @@ namespace LandaDex.ViewModels.ClientArea
         {
             try
             {
-                if (SelectedStatus == ClientTicketStatus.Open)
+                if (SelectedStatus == ClientTicketStatus.All)
                 {
                     await LoadTicketsAsync();
                     return;

@@ -368,6 +368,7 @@ namespace LandaDex.ViewModels.ClientArea
 
         protected override async Task LoadDataInternalAsync()
         {
+            IsAdminView = CurrentUser?.IsStaff == true;
             await ExecuteWithLoadingAsync(async () =>
             {
                 if (TicketId <= 0)

@@ -562,6 +562,7 @@ namespace LandaDex.ViewModels.ClientArea
             try
             {
                 ShowSuccess("Navegando para lista de tickets...");
+                _regionManager.RequestNavigate("MainRegion", "ClientArea/Tickets/List");
             }
             catch (Exception ex)
             {
@@ -577,6 +578,7 @@ namespace LandaDex.ViewModels.ClientArea
             try
             {
                 ShowSuccess("Navegando para perfil...");
+                _regionManager.RequestNavigate("MainRegion", "ClientArea/Profile");
             }
             catch (Exception ex)
             {

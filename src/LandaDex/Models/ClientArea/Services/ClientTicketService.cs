@@ -322,14 +322,16 @@ namespace LandaDex.Models.ClientArea.Services
             }
         }
 
-        private string ConvertTicketStatusToString(ClientTicketStatus status)
+        public string ConvertTicketStatusToString(ClientTicketStatus status)
         {
             return status switch
             {
                 ClientTicketStatus.Open => "ABERTO",
                 ClientTicketStatus.InProgress => "EM_PROCESSAMENTO",
+                ClientTicketStatus.WaitingForAdmin => "PRE_DIAGNOSTICO",
                 ClientTicketStatus.WaitingForCustomer => "AGUARDANDO_PAGAMENTO",
                 ClientTicketStatus.Resolved => "FINALIZADO",
+                ClientTicketStatus.Closed => "FECHADO",
                 ClientTicketStatus.Cancelled => "CANCELADO",
                 _ => "ABERTO"
             };
@@ -487,7 +489,7 @@ namespace LandaDex.Models.ClientArea.Services
         {
             try
             {
-                var endpoint = $"/api/v1/tickets/?status={status.ToString().ToLower()}&page={page}&page_size={pageSize}";
+                var endpoint = $"/api/v1/tickets/?status={ConvertTicketStatusToString(status)}&page={page}&page_size={pageSize}";
                 var response = await _apiService.GetAsync<ClientApiResponse<ClientPagedResponse<ClientTicket>>>(endpoint);
                 
                 if (response?.Success == true)

@@ -516,18 +516,18 @@ namespace LandaDex.ViewModels.ClientArea
 
         private void SelectCategory(ClientServiceCategory category)
         {
-            SelectedCategory = category;
-
             // Limpar estado e recarregar subcategorias do zero
             ResetFormAfterCategory();
+
+            SelectedCategory = category;
         }
 
         private void SelectSubcategory(ClientServiceSubcategory subcategory)
         {
-            SelectedSubcategory = subcategory;
-
             // Limpar estado e recarregar serviços do zero
             ResetFormAfterSubcategory();
+
+            SelectedSubcategory = subcategory;
         }
 
         private void SelectService(ClientService service)
