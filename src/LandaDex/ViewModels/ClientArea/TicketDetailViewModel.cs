@@ -35,6 +35,7 @@ namespace LandaDex.ViewModels.ClientArea
         private string? _currentPaymentProvider;
         private string? _paymentOrderId;
         private BitmapImage? _paymentQrCodeImage;
+        private string? _paymentPixCode;
         private string? _paymentCheckoutUrl;
         private DateTime? _paymentExpiresAt;
         private TimeSpan _paymentTimeRemaining;
@@ -234,6 +235,12 @@ namespace LandaDex.ViewModels.ClientArea
         {
             get => _paymentQrCodeImage;
             set => SetProperty(ref _paymentQrCodeImage, value);
+        }
+
+        public string? PaymentPixCode
+        {
+            get => _paymentPixCode;
+            set => SetProperty(ref _paymentPixCode, value);
         }
 
         public string? PaymentCheckoutUrl
@@ -715,6 +722,7 @@ namespace LandaDex.ViewModels.ClientArea
                 if (provider == "pagarme_pix")
                 {
                     PaymentQrCodeImage = qrCodeImage;
+                    PaymentPixCode = paymentResult.QrCode;
                 }
                 
                 if (provider == "pagarme_card")
@@ -791,6 +799,7 @@ namespace LandaDex.ViewModels.ClientArea
             CurrentPaymentProvider = null;
             PaymentOrderId = null;
             PaymentQrCodeImage = null;
+            PaymentPixCode = null;
             PaymentCheckoutUrl = null;
             PaymentExpiresAt = null;
             PaymentTimeRemaining = TimeSpan.Zero;
@@ -1054,7 +1063,7 @@ namespace LandaDex.ViewModels.ClientArea
                 }
 
                 // Verificar se está expirado
-                isExpired = Ticket.PaymentExpiresAt.HasValue && Ticket.PaymentExpiresAt.Value <= DateTime.Now;
+                isExpired = Ticket.PaymentExpiresAt.HasValue && Ticket.PaymentExpiresAt.Value <= DateTime.UtcNow;
 
                 // Preparar QR Code se for PIX (fora da thread de UI)
                 if (provider == "pagarme_pix")
@@ -1104,6 +1113,7 @@ namespace LandaDex.ViewModels.ClientArea
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     PaymentQrCodeImage = qrCodeImage;
+                    PaymentPixCode = Ticket.PaymentQrCode;
                 });
             }
             

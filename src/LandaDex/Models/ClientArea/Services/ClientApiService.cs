@@ -410,7 +410,7 @@ namespace LandaDex.Models.ClientArea.Services
                     try
                     {
                         var expiresAtStr = response["expires_at"].ToString();
-                        result.ExpiresAt = DateTime.Parse(expiresAtStr).ToUniversalTime();
+                        result.ExpiresAt = DateTime.Parse(expiresAtStr, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
                     }
                     catch (Exception)
                     {

@@ -439,7 +439,7 @@ namespace LandaDex.Models.ClientArea.Services
                     PaymentCheckoutUrl = element.TryGetProperty("payment_checkout_url", out var checkoutUrlElement) ? checkoutUrlElement.GetString() : "",
                     PaymentOrderId = element.TryGetProperty("payment_order_id", out var orderIdElement) ? orderIdElement.GetString() : "",
                     PaymentExpiresAt = element.TryGetProperty("payment_expires_at", out var expiresElement) && expiresElement.ValueKind != JsonValueKind.Null ? 
-                                      DateTime.Parse(expiresElement.GetString()) : (DateTime?)null,
+                                      DateTime.Parse(expiresElement.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) : (DateTime?)null,
                     PaymentPaidAt = element.TryGetProperty("payment_paid_at", out var paidElement) && paidElement.ValueKind != JsonValueKind.Null ? 
                                    DateTime.Parse(paidElement.GetString()) : (DateTime?)null,
                     CarBrand = element.TryGetProperty("car_brand", out var carBrandElement) ? carBrandElement.GetString() : "",
