@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace LandaDex.Views.ClientArea
 {
     /// <summary>
-    /// Page for viewing and interacting with a specific ticket (its view model loads it on navigation)
+    /// Page for viewing and interacting with a specific ticket
     /// </summary>
     public partial class TicketDetails : Page
     {
