@@ -35,6 +35,7 @@ namespace LandaDex.ViewModels.ClientArea
         private string? _currentPaymentProvider;
         private string? _paymentOrderId;
         private BitmapImage? _paymentQrCodeImage;
+        private string? _paymentPixCode;
         private string? _paymentCheckoutUrl;
         private DateTime? _paymentExpiresAt;
         private TimeSpan _paymentTimeRemaining;
@@ -236,6 +237,12 @@ namespace LandaDex.ViewModels.ClientArea
             set => SetProperty(ref _paymentQrCodeImage, value);
         }
 
+        public string? PaymentPixCode
+        {
+            get => _paymentPixCode;
+            set => SetProperty(ref _paymentPixCode, value);
+        }
+
         public string? PaymentCheckoutUrl
         {
             get => _paymentCheckoutUrl;
@@ -368,6 +375,7 @@ namespace LandaDex.ViewModels.ClientArea
 
         protected override async Task LoadDataInternalAsync()
         {
+            IsAdminView = CurrentUser?.IsStaff == true;
             await ExecuteWithLoadingAsync(async () =>
             {
                 if (TicketId <= 0)
@@ -714,6 +722,7 @@ namespace LandaDex.ViewModels.ClientArea
                 if (provider == "pagarme_pix")
                 {
                     PaymentQrCodeImage = qrCodeImage;
+                    PaymentPixCode = paymentResult.QrCode;
                 }
                 
                 if (provider == "pagarme_card")
@@ -790,6 +799,7 @@ namespace LandaDex.ViewModels.ClientArea
             CurrentPaymentProvider = null;
             PaymentOrderId = null;
             PaymentQrCodeImage = null;
+            PaymentPixCode = null;
             PaymentCheckoutUrl = null;
             PaymentExpiresAt = null;
             PaymentTimeRemaining = TimeSpan.Zero;
@@ -1053,7 +1063,7 @@ namespace LandaDex.ViewModels.ClientArea
                 }
 
                 // Verificar se está expirado
-                isExpired = Ticket.PaymentExpiresAt.HasValue && Ticket.PaymentExpiresAt.Value <= DateTime.Now;
+                isExpired = Ticket.PaymentExpiresAt.HasValue && Ticket.PaymentExpiresAt.Value <= DateTime.UtcNow;
 
                 // Preparar QR Code se for PIX (fora da thread de UI)
                 if (provider == "pagarme_pix")
@@ -1103,6 +1113,7 @@ namespace LandaDex.ViewModels.ClientArea
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     PaymentQrCodeImage = qrCodeImage;
+                    PaymentPixCode = Ticket.PaymentQrCode;
                 });
             }
             

@@ -1,6 +1,4 @@
-using System.Windows;
 using System.Windows.Controls;
-using LandaDex.ViewModels.ClientArea;
 
 namespace LandaDex.Views.ClientArea
 {
@@ -9,40 +7,9 @@ namespace LandaDex.Views.ClientArea
     /// </summary>
     public partial class TicketDetails : Page
     {
-        private bool _initialized = false;
-        
         public TicketDetails()
         {
             InitializeComponent();
-            
-            Loaded += OnLoaded;
-            DataContextChanged += OnDataContextChanged;
-        }
-        
-        private async void OnLoaded(object sender, RoutedEventArgs e)
-        {
-            if (_initialized) return;
-            _initialized = true;
-            
-            await LoadDataIfReady();
-        }
-        
-        private async void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-        {
-            if (e.NewValue is TicketDetailViewModel)
-            {
-                await LoadDataIfReady();
-            }
-        }
-        
-        private async Task LoadDataIfReady()
-        {
-            if (!_initialized) return;
-            
-            if (DataContext is TicketDetailViewModel viewModel)
-            {
-                await viewModel.LoadDataAsync();
-            }
         }
     }
 }

@@ -23,7 +23,7 @@ namespace LandaDex.ViewModels.ClientArea
         #region Fields
 
         private readonly IRegionManager _regionManager;
-        private readonly ApiService _apiService;
+        private readonly ClientApiService _apiService;
 
         private ObservableCollection<ClientTicket>? _recentTickets;
         private ObservableCollection<ClientService>? _popularServices;
@@ -164,7 +164,7 @@ namespace LandaDex.ViewModels.ClientArea
             IAuthService authService,
             INavigationService navigationService,
             IRegionManager regionManager,
-            ApiService apiService,
+            ClientApiService apiService,
             ClientAreaService clientAreaService)
             : base(authService, navigationService, clientAreaService)
         {
@@ -286,7 +286,7 @@ namespace LandaDex.ViewModels.ClientArea
                     page: CurrentPage,
                     pageSize: PageSize,
                     status: null,
-                    priority: null
+                    search: null
                 );
 
                 profiler.Checkpoint("API GetMyTicketsAsync");
@@ -562,6 +562,7 @@ namespace LandaDex.ViewModels.ClientArea
             try
             {
                 ShowSuccess("Navegando para lista de tickets...");
+                _regionManager.RequestNavigate("MainRegion", "ClientArea/Tickets/List");
             }
             catch (Exception ex)
             {
@@ -577,6 +578,7 @@ namespace LandaDex.ViewModels.ClientArea
             try
             {
                 ShowSuccess("Navegando para perfil...");
+                _regionManager.RequestNavigate("MainRegion", "ClientArea/Profile");
             }
             catch (Exception ex)
             {

@@ -49,6 +49,11 @@ namespace LandaDex.Models.ClientArea.Services
         }
 
         /// <summary>
+        /// URL base da API
+        /// </summary>
+        public string BaseUrl => _baseUrl;
+
+        /// <summary>
         /// Define o token de autenticação
         /// </summary>
         public void SetAuthToken(string token)
@@ -405,7 +410,7 @@ namespace LandaDex.Models.ClientArea.Services
                     try
                     {
                         var expiresAtStr = response["expires_at"].ToString();
-                        result.ExpiresAt = DateTime.Parse(expiresAtStr).ToUniversalTime();
+                        result.ExpiresAt = DateTime.Parse(expiresAtStr, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
                     }
                     catch (Exception)
                     {
