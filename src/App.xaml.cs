@@ -31,7 +31,6 @@ namespace LandaDex
             containerRegistry.RegisterSingleton<Models.ClientArea.Services.ClientLoggingService>();
             containerRegistry.RegisterSingleton<Models.ClientArea.Services.ClientApiService>();
             containerRegistry.RegisterSingleton<Models.ClientArea.Services.ClientAreaService>();
-            containerRegistry.Register<ViewModels.ClientArea.ClientTicketListViewModel>();
             containerRegistry.RegisterForNavigation<Views.ClientArea.ClientDashboard, ViewModels.ClientArea.ClientDashboardViewModel>("ClientArea/Dashboard");
             containerRegistry.RegisterForNavigation<Views.ClientArea.CreateTicket, ViewModels.ClientArea.CreateTicketViewModel>("ClientArea/Tickets/Create");
             containerRegistry.RegisterForNavigation<Views.ClientArea.TicketDetails, ViewModels.ClientArea.TicketDetailViewModel>("ClientArea/Tickets/Details");
