@@ -30,6 +30,9 @@ namespace LandaDex
             // Área do cliente
 
             // Arquivos das marcas
+            containerRegistry.RegisterSingleton<FileUploadService>();
+            containerRegistry.RegisterSingleton<ApiValidationService>();
+            containerRegistry.Register<ViewModels.Ford.U3000ViewModel>();
 
             // Consulta VIN
 

@@ -14,6 +14,8 @@ namespace LandaDex.ViewModels.Ford
             set => SetProperty(ref _modeloModulo, value);
         }
 
+        public string PinoutImagem => "pack://application:,,,/xaml_img/powershift_pinout.png";
+
         public PowershiftPinagemViewModel(
             IAuthService authService, 
             IStateManager stateManager) 

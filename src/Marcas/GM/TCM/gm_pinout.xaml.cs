@@ -1,8 +1,10 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using LandaDex.Models;
+using LandaDex.Views;
 using WpfPage = System.Windows.Controls.Page;
 
 namespace LandaDex.Marcas.GM.TCM
@@ -33,7 +35,7 @@ namespace LandaDex.Marcas.GM.TCM
             if (!string.IsNullOrEmpty(modeloModulo))
             {
                 if (modeloModulo.Equals("6T_S10", StringComparison.OrdinalIgnoreCase) ||
-                    modeloModulo.Equals("6L50", StringComparison.OrdinalIgnoreCase))
+                    modeloModulo.Equals("6L_50", StringComparison.OrdinalIgnoreCase))
                 {
                     pinoutUri = "pack://application:,,,/xaml_img/6l50_pinout.png";
                     pinoutNome = "Pinagem 6L50";
@@ -61,6 +63,11 @@ namespace LandaDex.Marcas.GM.TCM
             {
                 PinoutSubtitleText.Text = pinoutDescricao;
             }
+        }
+
+        private void PinoutImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            new ImageViewerWindow(((BitmapImage)PinoutImage.Source).UriSource.ToString(), PinoutTitleText.Text) { Owner = Window.GetWindow(this) }.Show();
         }
     }
 }

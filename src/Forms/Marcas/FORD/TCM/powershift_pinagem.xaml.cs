@@ -1,6 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using LandaDex.ViewModels.Ford;
+using LandaDex.Views;
 
 namespace LandaDex.Marcas.FORD.TCM
 {
@@ -10,6 +12,11 @@ namespace LandaDex.Marcas.FORD.TCM
         {
             InitializeComponent();
             DataContext = viewModel;
+        }
+
+        private void powershift_foto_pinout_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            new ImageViewerWindow(((PowershiftPinagemViewModel)DataContext).PinoutImagem, "Pinagem Powershift") { Owner = Window.GetWindow(this) }.Show();
         }
     }
 }

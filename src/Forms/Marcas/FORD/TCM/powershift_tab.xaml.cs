@@ -4,24 +4,36 @@ using LandaDex.ViewModels;
 using LandaDex.ViewModels.Ford;
 using Prism.DryIoc;
 using Prism.Ioc;
+using Prism.Regions;
 
 namespace LandaDex.Marcas.FORD.TCM
 {
-    public partial class powershift_tab : Page, IHasInnerNavigation
+    public partial class powershift_tab : Page, IHasInnerNavigation, INavigationAware
     {
         private SharedViewModel _viewModel;
 
         public Frame InnerFrame => ContentFrame;
 
-        public powershift_tab(SharedViewModel viewModel)
+        public powershift_tab()
         {
             InitializeComponent();
 
-            _viewModel = viewModel;
+            _viewModel = new SharedViewModel();
             _viewModel.ModeloModulo = "POWERSHIFT";
             DataContext = _viewModel;
             NavigateToPowershift();
         }
+
+        // Recebe o SharedViewModel do modulo escolhido em ford_tcm_list
+        public void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            if (navigationContext.Parameters.ContainsKey("ViewModel"))
+                DataContext = _viewModel = navigationContext.Parameters.GetValue<SharedViewModel>("ViewModel");
+        }
+
+        public bool IsNavigationTarget(NavigationContext navigationContext) => true;
+
+        public void OnNavigatedFrom(NavigationContext navigationContext) { }
 
         private void MainTabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
