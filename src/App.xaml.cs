@@ -33,6 +33,11 @@ namespace LandaDex
             containerRegistry.RegisterSingleton<FileUploadService>();
             containerRegistry.RegisterSingleton<ApiValidationService>();
             containerRegistry.Register<ViewModels.Ford.U3000ViewModel>();
+            containerRegistry.Register<ViewModels.MB.FDCT2ViewModel>();
+            containerRegistry.Register<ViewModels.MB.Med17ViewModel>();
+            containerRegistry.Register<ViewModels.BMW.Frm3ViewModel>();
+            containerRegistry.Register<ViewModels.BMW.Mevd17ViewModel>();
+            containerRegistry.Register<ViewModels.Volvo.CemPageViewModel>();
 
             // Consulta VIN
 

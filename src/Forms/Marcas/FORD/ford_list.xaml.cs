@@ -22,7 +22,7 @@ namespace LandaDex.Marcas.FORD
 
             InitializeComponent();
 
-            ToggleButtonHelper = new ToggleButtonHelper(new ToggleButton[] { });
+            ToggleButtonHelper = new ToggleButtonHelper(new ToggleButton[] { carroceria_btn, transmissao_btn });
         }
 
         [Obsolete("AppForm legado")]

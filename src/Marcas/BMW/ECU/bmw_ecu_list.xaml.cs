@@ -34,6 +34,12 @@ namespace LandaDex.Marcas.BMW.ECU
             toggleButtonHelper = new ToggleButtonHelper();
         }
 
+        private void OnECUMEVD17Click(object sender, RoutedEventArgs e)
+        {
+            UpdateNavigationState("MEVD17");
+            _regionManager?.RequestNavigate("MainRegion", "BMW/ECU/MEVD17/Edit");
+        }
+
         private void UpdateNavigationState(string module)
         {
             try

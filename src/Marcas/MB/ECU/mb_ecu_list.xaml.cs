@@ -60,6 +60,7 @@ namespace LandaDex.Marcas.MB.ECU
                 _regionManager.RequestNavigate("MainRegion", "MB/ECU/MED17/Edit");
             }
 
+            toggleButtonHelper.DisableChecked(motorfbs4_btn);
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using LandaDex.Helpers;
 using LandaDex.ViewModels.VAG;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using LandaDex.Views;
 
 namespace LandaDex.Marcas.VAG.TCM
 {
@@ -22,6 +24,12 @@ namespace LandaDex.Marcas.VAG.TCM
 
             // Define o DataContext com o ViewModel fornecido
             this.DataContext = viewModel;
+        }
+
+        private void dsg_foto_pinout_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            var viewModel = (DsgPinoutViewModel)DataContext;
+            new ImageViewerWindow(viewModel.PinoutImagem, $"Pinagem {viewModel.ModeloModulo}") { Owner = Window.GetWindow(this) }.Show();
         }
     }
 }

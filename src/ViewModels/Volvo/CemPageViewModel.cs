@@ -1,0 +1,21 @@
+using LandaDex.CoreServices.Authentication;
+using LandaDex.CoreServices.State;
+using LandaDex.Models;
+using LandaDex.ViewModels.Shared;
+
+namespace LandaDex.ViewModels.Volvo
+{
+    /// <summary>
+    /// VOLVO CEM: EEPROM do CEM enviada ao servidor
+    /// </summary>
+    public class CemPageViewModel : EnvioArquivosViewModel
+    {
+        protected override string IngestionType => "volvo_cem";
+
+        public CemPageViewModel(IAuthService authService, IStateManager stateManager,
+            ApiValidationService apiValidationService, FileUploadService fileUploadService)
+            : base(authService, stateManager, apiValidationService, fileUploadService)
+        {
+        }
+    }
+}
