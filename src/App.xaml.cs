@@ -37,6 +37,8 @@ namespace LandaDex
             containerRegistry.RegisterForNavigation<Views.ClientArea.Profile.UserProfile, ViewModels.ClientArea.UserProfileViewModel>("ClientArea/Profile");
 
             // Arquivos das marcas
+            containerRegistry.RegisterSingleton<FileUploadService>();
+            containerRegistry.RegisterSingleton<ApiValidationService>();
 
             // Consulta VIN
             containerRegistry.RegisterSingleton<CoreServices.Vin.IPartslink24Service, CoreServices.Vin.Partslink24Service>();
@@ -59,6 +61,15 @@ namespace LandaDex
         {
             Container.Resolve<INavigationService>().RegisterRoutes(new Dictionary<string, Type>(RouteRegistry.GetAllRoutes()));
             Container.Resolve<IStateManager>().LoadState();
+
+            // O trabalho com arquivos usa o token da sessão atual
+            var fileUploadService = Container.Resolve<FileUploadService>();
+            var apiValidationService = Container.Resolve<ApiValidationService>();
+            Container.Resolve<IAuthService>().AuthStateChanged += (sender, e) =>
+            {
+                fileUploadService.SetAuthToken(e.NewState.AccessToken);
+                apiValidationService.SetAuthToken(e.NewState.AccessToken);
+            };
 
             // Verificação de versão antes de exibir o shell (abre UpdateRequiredWindow quando necessário)
             await DataService.LoadProjectVersion();
