@@ -2,7 +2,6 @@ using LandaDex.CoreServices.Navigation;
 using LandaDex.ViewModels.VAG;
 using LandaDex.Models;
 using System.Windows.Media;
-using Prism;
 using Prism.Ioc;
 using Prism.Regions;
 using System.Windows;
@@ -143,7 +142,7 @@ namespace LandaDex.Marcas.VAG.TCM
         private void NavigateToDatabasePage()
         {
             // Resolver ViewModel via DI e popular propriedades
-            var viewModel = ((PrismApplicationBase)Application.Current).Container.Resolve<DsgDatabaseViewModel>();
+            var viewModel = ((App)Application.Current).Container.Resolve<DsgDatabaseViewModel>();
             viewModel.ModeloModulo = _viewModel!.ModeloModulo;
             viewModel.NewVin = _viewModel.Vin;
 
@@ -155,7 +154,7 @@ namespace LandaDex.Marcas.VAG.TCM
         private void NavigateToEditPage()
         {
             // Resolver todas as dependências via DI
-            var container = ((PrismApplicationBase)Application.Current).Container;
+            var container = ((App)Application.Current).Container;
             var apiValidationService = container.Resolve<Models.ApiValidationService>();
             var fileUploadService = container.Resolve<Models.FileUploadService>();
 
@@ -166,7 +165,7 @@ namespace LandaDex.Marcas.VAG.TCM
         private void NavigateToPinoutPage()
         {
             // Resolver ViewModel via DI e popular propriedade
-            var viewModel = ((PrismApplicationBase)Application.Current).Container.Resolve<DsgPinoutViewModel>();
+            var viewModel = ((App)Application.Current).Container.Resolve<DsgPinoutViewModel>();
             viewModel.ModeloModulo = _viewModel!.ModeloModulo;
 
             var dsg_pinoutPage = new dsg_pinout(viewModel);

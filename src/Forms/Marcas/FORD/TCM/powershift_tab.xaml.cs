@@ -14,11 +14,11 @@ namespace LandaDex.Marcas.FORD.TCM
 
         public Frame InnerFrame => ContentFrame;
 
-        public powershift_tab()
+        public powershift_tab(SharedViewModel viewModel)
         {
             InitializeComponent();
 
-            _viewModel = new SharedViewModel();
+            _viewModel = viewModel;
             _viewModel.ModeloModulo = "POWERSHIFT";
             DataContext = _viewModel;
             NavigateToPowershift();
