@@ -15,12 +15,6 @@ public class ContainerExtension : IContainerRegistry, IContainerProvider
     private readonly Dictionary<Type, Type> _viewModels = new();
     private ServiceProvider? _provider;
 
-    public IContainerRegistry Register(Type from, Type to)
-    {
-        _services.AddTransient(from, to);
-        return this;
-    }
-
     public IContainerRegistry RegisterSingleton(Type from, Type to)
     {
         _services.AddSingleton(from, to);

@@ -3,7 +3,6 @@ namespace Prism.Ioc;
 
 public interface IContainerRegistry
 {
-    IContainerRegistry Register(Type from, Type to);
     IContainerRegistry RegisterSingleton(Type from, Type to);
     IContainerRegistry RegisterInstance(Type type, object instance);
 
@@ -16,11 +15,7 @@ public interface IContainerRegistry
 
 public static class IContainerRegistryExtensions
 {
-    public static IContainerRegistry Register<T>(this IContainerRegistry registry) => registry.Register(typeof(T), typeof(T));
-    public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
     public static IContainerRegistry RegisterSingleton<T>(this IContainerRegistry registry) => registry.RegisterSingleton(typeof(T), typeof(T));
     public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
-    public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance) where T : notnull => registry.RegisterInstance(typeof(T), instance);
-    public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string name) => registry.RegisterForNavigation(typeof(TView), name);
     public static IContainerRegistry RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry, string name) => registry.RegisterForNavigation(typeof(TView), typeof(TViewModel), name);
 }
