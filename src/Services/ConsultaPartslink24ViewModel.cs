@@ -27,8 +27,8 @@ public class ConsultaPartslink24ViewModel : BaseViewModel, INavigationAware
     private bool _temResultado;
     private List<Partslink24CookieItem> _cookies = new();
 
-    private const string BaseUrl = "https://www.partslink24.com/partslink24";
-    private const string UrlLogin = "https://www.partslink24.com/partslink24/user/login.do";
+    private static string BaseUrl => AppConfig.GetSetting("Partslink24BaseUrl");
+    private static string UrlLogin => BaseUrl + "/user/login.do";
 
     public string Vin
     {

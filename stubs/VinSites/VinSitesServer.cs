@@ -1,6 +1,7 @@
 // Stand-in for the VIN look-up sites (Partslink24, Kolhosniki, Keplaca), which can't be had here. Answers the paths
-// that LandaDex's Partslink24Service, KolhosnikiService and KeplacaService call, from vinsites.json: logins checked
-// against its accounts, random session cookies checked on every query, vehicles looked up by VIN.
+// that LandaDex's Partslink24Service, KolhosnikiService and KeplacaService call and the pages its VIN look-ups open
+// in the browser or in the app, from vinsites.json: logins checked against its accounts, random session cookies checked
+// on every query, vehicles looked up by VIN.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
@@ -59,6 +60,11 @@ public static class VinSitesServer
                 ? new JsonObject { ["Status"] = "VEHICLE_IDENTIFIED", ["Vehicle"] = v!.DeepClone() }
                 : new JsonObject { ["Status"] = "VEHICLE_NOT_FOUND" });
         });
+        // The pages the program opens in the browser: the login form and the vehicle's catalogue page
+        app.MapGet("/partslink24/user/login.do", () => Results.Content(
+            "<html><body><form method=\"post\"><input name=\"accountLogin\"><input name=\"userLogin\"><input name=\"password\" type=\"password\"><button>Login</button></form></body></html>", "text/html"));
+        app.MapGet("/partslink24/launchCatalog.do", (string service, string vin) =>
+            Page(Vehicle("Partslink24", vin) is { } v && (string?)v["Service"] == service ? v : null));
 
         // Kolhosniki: login and password; PHPSESSID; the answer's State: 0 data, 2 wrong length, 1 invalid VIN,
         // 9 a VIN it can't verify (not in its data)
