@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using LandaDex.CoreServices;
+using LandaDex.ServicesInterfaces;
 
 namespace LandaDex.Models
 {
@@ -15,6 +17,12 @@ namespace LandaDex.Models
     public class FileUploadService
     {
         private readonly HttpClient _httpClient = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
+        private readonly IDialogService _dialogService;
+
+        public FileUploadService(IDialogService dialogService)
+        {
+            _dialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
+        }
 
         /// <summary>
         /// Define o token de autenticação
@@ -42,15 +50,17 @@ namespace LandaDex.Models
         }
 
         /// <summary>
-        /// Envia o arquivo (e o segundo arquivo, quando houver) com o tipo de ingestão do módulo
+        /// Envia o arquivo (e o segundo arquivo e o VIN, quando houver) com o tipo de ingestão do módulo
         /// </summary>
-        public async Task<bool> SendOnlyFilesToBackend(string ingestion_type, string eepromPath, string? third = null)
+        public async Task<bool> SendOnlyFilesToBackend(string ingestion_type, string eepromPath, string? third = null, string? vin = null)
         {
             using var content = new MultipartFormDataContent();
             content.Add(new StringContent(ingestion_type), "ingestion_type");
             content.Add(new ByteArrayContent(await File.ReadAllBytesAsync(eepromPath)), "file", Path.GetFileName(eepromPath));
             if (!string.IsNullOrEmpty(third))
                 content.Add(new ByteArrayContent(await File.ReadAllBytesAsync(third)), "third", Path.GetFileName(third));
+            if (!string.IsNullOrEmpty(vin))
+                content.Add(new StringContent(vin), "vin");
 
             using var response = await PostAsync("/files/upload/", content);
             return response != null
@@ -59,12 +69,18 @@ namespace LandaDex.Models
         }
 
         /// <summary>
-        /// Gera os arquivos GM do módulo (motor, VIN, carro e dados da operação)
+        /// Gera os arquivos GM do módulo (motor, VIN, carro e dados da operação) e os salva na pasta escolhida;
+        /// false quando nada foi salvo
         /// </summary>
         public async Task<bool> SendFilesToBackend_GM(string motor, string vin, string carro, string ingestion_type,
             Dictionary<string, string> dados_categoria_operacao)
         {
-            return await PostForFileAsync("/files/gm/", new { motor, vin, carro, ingestion_type, dados_categoria_operacao }) != null;
+            var zip = await PostForFileAsync("/files/gm/", new { motor, vin, carro, ingestion_type, dados_categoria_operacao });
+            if (zip == null || _dialogService.SelectFolder("Selecionar pasta para salvar os arquivos GM") is not { } pasta)
+                return false;
+
+            ZipFile.ExtractToDirectory(new MemoryStream(zip), pasta, overwriteFiles: true);
+            return true;
         }
 
         /// <summary>

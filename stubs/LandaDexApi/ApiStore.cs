@@ -136,11 +136,11 @@ public sealed class ApiStore
         }
     }
 
-    internal int AddUpload(string email, string ingestionType, IReadOnlyList<UploadedFile> files)
+    internal int AddUpload(string email, string ingestionType, IReadOnlyList<UploadedFile> files, string? vin)
     {
         lock (Gate)
         {
-            _uploads.Add(new Upload(NextId(), email, ingestionType, files, DateTimeOffset.UtcNow));
+            _uploads.Add(new Upload(NextId(), email, ingestionType, files, vin, DateTimeOffset.UtcNow));
             return _uploads[^1].Id;
         }
     }

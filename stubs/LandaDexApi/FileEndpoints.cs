@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Text;
 
 namespace LandaDexApi;
@@ -15,7 +16,7 @@ internal static class FileEndpoints
 
         files.MapPost("/powershift/", StandInFile(store, "powershift", ["carro", "motor", "ano"]));
         files.MapPost("/powershift-db/", StandInFile(store, "powershift-db", ["filename"]));
-        files.MapPost("/gm/", StandInFile(store, "gm", ["carro", "motor", "ingestion_type"], ["vin", "dados_categoria_operacao"]));
+        files.MapPost("/gm/", StandInFile(store, "gm", ["carro", "motor", "ingestion_type"], ["vin", "dados_categoria_operacao"], ["EEPROM.bin", "Micro.bin"]));
 
         files.MapPost("/upload/", async (HttpContext context) =>
         {
@@ -31,15 +32,17 @@ internal static class FileEndpoints
             var received = new List<UploadedFile>();
             foreach (var file in form.Files)
                 received.Add(new UploadedFile(file.Name, file.FileName, await Http.ReadAll(file)));
-            return Results.Json(new { success = true, upload_id = store.AddUpload(account.Email, ingestionType, received) });
+            return Results.Json(new { success = true, upload_id = store.AddUpload(account.Email, ingestionType, received, form["vin"].FirstOrDefault()) });
         });
     }
 
-    /// <summary>The handler of a call that answers a file (Powershift, Powershift database, GM).</summary>
-    private static Func<HttpContext, Task<IResult>> StandInFile(ApiStore store, string kind, string[] required, string[]? optional = null) =>
+    /// <summary>The handler of a call that answers a file (Powershift, Powershift database), or a zip of the named files (GM).</summary>
+    private static Func<HttpContext, Task<IResult>> StandInFile(ApiStore store, string kind, string[] required, string[]? optional = null,
+        string[]? zipped = null) =>
         async context =>
         {
-            // The stand-in can't make real calibration files: it answers a small text file naming what was asked.
+            // The stand-in can't make real calibration files: it answers a small text file naming what was asked
+            // (one such file per name in a zip, for GM's EEPROM and Micro).
             var fields = await Http.ReadFields(context.Request);
             if (required.Any(key => fields[key] == null))
                 return Http.Error(400, "Campos obrigatorios: " + string.Join(", ", required));
@@ -48,7 +51,14 @@ internal static class FileEndpoints
             var text = new StringBuilder($"TALBEVIO stand-in file ({kind}), not a real calibration\n");
             foreach (var key in required.Concat(optional ?? []))
                 text.Append($"{key}: {fields[key]}\n");
-            return Results.Bytes(Encoding.UTF8.GetBytes(text.ToString()), "application/octet-stream");
+            if (zipped == null)
+                return Results.Bytes(Encoding.UTF8.GetBytes(text.ToString()), "application/octet-stream");
+            using var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create))
+                foreach (var name in zipped)
+                    using (var entry = archive.CreateEntry(name).Open())
+                        entry.Write(Encoding.UTF8.GetBytes($"{name}\n{text}"));
+            return Results.Bytes(zip.ToArray(), "application/zip");
         };
 
     private static IResult QuotaSpent() => Results.Json(new { error = "Cota diaria esgotada" }, statusCode: 429);

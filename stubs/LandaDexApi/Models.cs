@@ -149,4 +149,4 @@ public sealed class PaymentOrder
 
 public sealed record UploadedFile(string FieldName, string FileName, byte[] Data);
 
-public sealed record Upload(int Id, string AccountEmail, string IngestionType, IReadOnlyList<UploadedFile> Files, DateTimeOffset CreatedAt);
+public sealed record Upload(int Id, string AccountEmail, string IngestionType, IReadOnlyList<UploadedFile> Files, string? Vin, DateTimeOffset CreatedAt);

@@ -1,6 +1,7 @@
 using System.Text;
 using LandaDex.CoreServices;
 using LandaDex.Models;
+using LandaDex.ServicesInterfaces;
 using Xunit;
 
 namespace LandaDex.Tests;
@@ -10,7 +11,7 @@ public class FileUploadServiceTests
 {
     private readonly ApiServer _server;
     private readonly string _token;
-    private readonly FileUploadService _files = new();
+    private readonly FileUploadService _files = new(new TempFolderDialogs());
 
     public FileUploadServiceTests(ApiServer server)
     {
@@ -75,9 +76,19 @@ public class FileUploadServiceTests
     }
 
     [Fact]
+    public async Task An_upload_with_a_vin_reaches_the_server_with_that_vin()
+    {
+        var eeprom = Path.GetTempFileName();
+
+        Assert.True(await _files.SendOnlyFilesToBackend("bmw_mevd17", eeprom, vin: "WBA3A5C50CF256651"));
+
+        Assert.Equal("WBA3A5C50CF256651", _server.Store.Uploads.Last(u => u.IngestionType == "bmw_mevd17").Vin);
+    }
+
+    [Fact]
     public async Task Without_a_valid_session_the_file_work_fails_and_the_quota_bar_is_not_told()
     {
-        var files = new FileUploadService();
+        var files = new FileUploadService(new TempFolderDialogs());
         files.SetAuthToken("token-desconhecido");
         var eeprom = Path.GetTempFileName();
         var uploads = _server.Store.Uploads.Count;
@@ -99,5 +110,17 @@ public class FileUploadServiceTests
         validation.SetAuthToken(_token);
 
         Assert.False(await validation.PreValidateRequest("ford_u3000"));
+    }
+
+    /// <summary>The program's dialogs without WPF: the folder picker answers a new temporary folder.</summary>
+    private sealed class TempFolderDialogs : IDialogService
+    {
+        public string? SelectFolder(string title) => Directory.CreateTempSubdirectory().FullName;
+        public string? SelectFile(string title, string filter) => throw new NotSupportedException();
+        public void ShowInfo(string message, string title) => throw new NotSupportedException();
+        public void ShowError(string message, string title) => throw new NotSupportedException();
+        public void ShowSuccess(string message, string title) => throw new NotSupportedException();
+        public Task<bool> ConfirmAsync(string message, string title) => throw new NotSupportedException();
+        public bool ShowClonadores(out bool is40KBSelected, out bool is1504KBSelected) => throw new NotSupportedException();
     }
 }

@@ -4,6 +4,7 @@ using LandaDex.CoreServices;
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
 using LandaDex.Models;
+using LandaDex.ServicesInterfaces;
 using LandaDex.ViewModels.Shared;
 
 namespace LandaDex.ViewModels.BMW
@@ -17,14 +18,14 @@ namespace LandaDex.ViewModels.BMW
 
         public ICommand ExportarInfoCommand { get; }
 
-        public Frm3ViewModel(IAuthService authService, IStateManager stateManager,
+        public Frm3ViewModel(IAuthService authService, IStateManager stateManager, IDialogService dialogService,
             ApiValidationService apiValidationService, FileUploadService fileUploadService)
-            : base(authService, stateManager, apiValidationService, fileUploadService)
+            : base(authService, stateManager, dialogService, apiValidationService, fileUploadService)
         {
             ExportarInfoCommand = new RelayCommand(() => FileInfoExportService.ExportToTxt("FRM3", new Dictionary<string, string>
             {
                 ["EEPROM"] = EepromPath
-            }));
+            }.Where(item => !string.IsNullOrEmpty(item.Value)).ToDictionary()));
         }
     }
 }

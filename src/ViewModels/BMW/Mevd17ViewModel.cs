@@ -1,6 +1,7 @@
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
 using LandaDex.Models;
+using LandaDex.ServicesInterfaces;
 using LandaDex.ViewModels.Shared;
 
 namespace LandaDex.ViewModels.BMW
@@ -12,9 +13,9 @@ namespace LandaDex.ViewModels.BMW
     {
         protected override string IngestionType => "bmw_mevd17";
 
-        public Mevd17ViewModel(IAuthService authService, IStateManager stateManager,
+        public Mevd17ViewModel(IAuthService authService, IStateManager stateManager, IDialogService dialogService,
             ApiValidationService apiValidationService, FileUploadService fileUploadService)
-            : base(authService, stateManager, apiValidationService, fileUploadService)
+            : base(authService, stateManager, dialogService, apiValidationService, fileUploadService)
         {
         }
     }

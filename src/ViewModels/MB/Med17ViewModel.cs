@@ -4,6 +4,7 @@ using LandaDex.CoreServices;
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
 using LandaDex.Models;
+using LandaDex.ServicesInterfaces;
 using LandaDex.ViewModels.Shared;
 
 namespace LandaDex.ViewModels.MB
@@ -17,16 +18,16 @@ namespace LandaDex.ViewModels.MB
 
         public ICommand ExportarInfoCommand { get; }
 
-        public Med17ViewModel(IAuthService authService, IStateManager stateManager,
+        public Med17ViewModel(IAuthService authService, IStateManager stateManager, IDialogService dialogService,
             ApiValidationService apiValidationService, FileUploadService fileUploadService)
-            : base(authService, stateManager, apiValidationService, fileUploadService)
+            : base(authService, stateManager, dialogService, apiValidationService, fileUploadService)
         {
             ExportarInfoCommand = new RelayCommand(() => FileInfoExportService.ExportToTxt("MED17", new Dictionary<string, string>
             {
                 ["EEPROM"] = EepromPath,
                 ["Micro"] = MicroPath,
                 ["VIN novo"] = NewVin
-            }));
+            }.Where(item => !string.IsNullOrEmpty(item.Value)).ToDictionary()));
         }
     }
 }

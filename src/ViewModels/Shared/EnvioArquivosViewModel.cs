@@ -3,7 +3,7 @@ using System.Windows.Input;
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
 using LandaDex.Models;
-using Microsoft.Win32;
+using LandaDex.ServicesInterfaces;
 
 namespace LandaDex.ViewModels.Shared
 {
@@ -13,6 +13,12 @@ namespace LandaDex.ViewModels.Shared
     /// </summary>
     public abstract class EnvioArquivosViewModel : BaseViewModel
     {
+        /// <summary>
+        /// Filtro do seletor de arquivo BIN
+        /// </summary>
+        public const string FiltroBin = "Arquivos BIN|*.bin|Todos os arquivos|*.*";
+
+        protected readonly IDialogService _dialogService;
         private readonly ApiValidationService _apiValidationService;
         private readonly FileUploadService _fileUploadService;
 
@@ -50,45 +56,34 @@ namespace LandaDex.ViewModels.Shared
         protected EnvioArquivosViewModel(
             IAuthService authService,
             IStateManager stateManager,
+            IDialogService dialogService,
             ApiValidationService apiValidationService,
             FileUploadService fileUploadService) : base(authService, null, stateManager)
         {
+            _dialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
             _apiValidationService = apiValidationService ?? throw new ArgumentNullException(nameof(apiValidationService));
             _fileUploadService = fileUploadService ?? throw new ArgumentNullException(nameof(fileUploadService));
 
             CarregarEepromCommand = new RelayCommand(CarregarEeprom);
-            CarregarMicroCommand = new RelayCommand(() => MicroPath = SelecionarArquivo("Selecionar arquivo Micro") ?? MicroPath);
+            CarregarMicroCommand = new RelayCommand(() => MicroPath = _dialogService.SelectFile("Selecionar arquivo Micro", FiltroBin) ?? MicroPath);
             EnviarBackendCommand = new RelayCommand(async () => await EnviarBackendAsync());
         }
 
         protected virtual void CarregarEeprom()
         {
-            EepromPath = SelecionarArquivo("Selecionar arquivo EEPROM") ?? EepromPath;
+            EepromPath = _dialogService.SelectFile("Selecionar arquivo EEPROM", FiltroBin) ?? EepromPath;
         }
 
         /// <summary>
-        /// Abre o seletor de arquivo BIN; null quando cancelado
-        /// </summary>
-        public static string? SelecionarArquivo(string titulo)
-        {
-            var openDialog = new OpenFileDialog
-            {
-                Filter = "Arquivos BIN|*.bin|Todos os arquivos|*.*",
-                Title = titulo
-            };
-            return openDialog.ShowDialog() == true ? openDialog.FileName : null;
-        }
-
-        /// <summary>
-        /// Pré-valida e envia os arquivos; devolve a mensagem de erro, ou null quando enviados
+        /// Pré-valida e envia os arquivos (e o VIN, quando houver); devolve a mensagem de erro, ou null quando enviados
         /// </summary>
         public static async Task<string?> PreValidarEEnviarAsync(ApiValidationService apiValidationService,
-            FileUploadService fileUploadService, string ingestionType, string eepromPath, string? third)
+            FileUploadService fileUploadService, string ingestionType, string eepromPath, string? third, string? vin = null)
         {
             if (!await apiValidationService.PreValidateRequest(ingestionType))
                 return "Pre-validacao falhou. Verifique sua licenca e conectividade.";
 
-            return await fileUploadService.SendOnlyFilesToBackend(ingestionType, eepromPath, third)
+            return await fileUploadService.SendOnlyFilesToBackend(ingestionType, eepromPath, third, vin)
                 ? null
                 : "Falha ao enviar arquivo. Tente novamente.";
         }
@@ -103,7 +98,7 @@ namespace LandaDex.ViewModels.Shared
                     return;
                 }
 
-                var erro = await PreValidarEEnviarAsync(_apiValidationService, _fileUploadService, IngestionType, EepromPath, MicroPath);
+                var erro = await PreValidarEEnviarAsync(_apiValidationService, _fileUploadService, IngestionType, EepromPath, MicroPath, NewVin);
                 if (erro == null)
                     ShowSuccess("Arquivo enviado com sucesso!");
                 else

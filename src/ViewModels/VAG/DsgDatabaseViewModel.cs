@@ -17,7 +17,6 @@ namespace LandaDex.ViewModels.VAG
         private const int TAMANHO_40KB = 40 * 1024;
         private const int TAMANHO_1504KB = 1504 * 1024;
 
-        private readonly IDialogService _dialogService;
         private string _modeloModulo;
 
         public string ModeloModulo
@@ -30,9 +29,8 @@ namespace LandaDex.ViewModels.VAG
 
         public DsgDatabaseViewModel(IAuthService authService, IStateManager stateManager, IDialogService dialogService,
             ApiValidationService apiValidationService, FileUploadService fileUploadService)
-            : base(authService, stateManager, apiValidationService, fileUploadService)
+            : base(authService, stateManager, dialogService, apiValidationService, fileUploadService)
         {
-            _dialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
         }
 
         // O clonador escolhido diz quais tamanhos de arquivo ele gera
@@ -41,7 +39,7 @@ namespace LandaDex.ViewModels.VAG
             if (!_dialogService.ShowClonadores(out var is40KBSelected, out var is1504KBSelected))
                 return;
 
-            var path = SelecionarArquivo($"Selecionar arquivo {ModeloModulo}");
+            var path = _dialogService.SelectFile($"Selecionar arquivo {ModeloModulo}", FiltroBin);
             if (path == null)
                 return;
 

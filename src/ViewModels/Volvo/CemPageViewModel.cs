@@ -1,6 +1,7 @@
 using LandaDex.CoreServices.Authentication;
 using LandaDex.CoreServices.State;
 using LandaDex.Models;
+using LandaDex.ServicesInterfaces;
 using LandaDex.ViewModels.Shared;
 
 namespace LandaDex.ViewModels.Volvo
@@ -12,9 +13,9 @@ namespace LandaDex.ViewModels.Volvo
     {
         protected override string IngestionType => "volvo_cem";
 
-        public CemPageViewModel(IAuthService authService, IStateManager stateManager,
+        public CemPageViewModel(IAuthService authService, IStateManager stateManager, IDialogService dialogService,
             ApiValidationService apiValidationService, FileUploadService fileUploadService)
-            : base(authService, stateManager, apiValidationService, fileUploadService)
+            : base(authService, stateManager, dialogService, apiValidationService, fileUploadService)
         {
         }
     }

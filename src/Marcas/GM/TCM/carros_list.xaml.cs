@@ -33,6 +33,8 @@ namespace LandaDex.Marcas.GM.TCM
         {
             foreach (Window window in Application.Current.Windows)
             {
+                if (window != Application.Current.MainWindow)
+                    window.Close();
             }
         }
 

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using LandaDex.CoreServices;
 using LandaDex.Models;
+using LandaDex.ServicesInterfaces;
 using LandaDex.ViewModels.Shared;
 
 namespace LandaDex.Marcas.VAG.TCM
@@ -14,19 +15,22 @@ namespace LandaDex.Marcas.VAG.TCM
         private readonly SharedViewModel _viewModel;
         private readonly ApiValidationService _apiValidationService;
         private readonly FileUploadService _fileUploadService;
+        private readonly IDialogService _dialogService;
 
-        public dsg_edit(SharedViewModel viewModel, dsg_tcm_form tcmForm, ApiValidationService apiValidationService, FileUploadService fileUploadService)
+        public dsg_edit(SharedViewModel viewModel, dsg_tcm_form tcmForm, ApiValidationService apiValidationService, FileUploadService fileUploadService,
+            IDialogService dialogService)
         {
             InitializeComponent();
             _viewModel = viewModel;
             _apiValidationService = apiValidationService;
             _fileUploadService = fileUploadService;
+            _dialogService = dialogService;
             DataContext = _viewModel;
         }
 
         private void CarregarArquivo_Click(object sender, RoutedEventArgs e)
         {
-            lbl_path_arquivo.Text = EnvioArquivosViewModel.SelecionarArquivo($"Selecionar arquivo {_viewModel.ModeloModulo}") ?? lbl_path_arquivo.Text;
+            lbl_path_arquivo.Text = _dialogService.SelectFile($"Selecionar arquivo {_viewModel.ModeloModulo}", EnvioArquivosViewModel.FiltroBin) ?? lbl_path_arquivo.Text;
         }
 
         private async void Enviar_Click(object sender, RoutedEventArgs e)

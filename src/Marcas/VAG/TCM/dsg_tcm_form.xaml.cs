@@ -157,8 +157,9 @@ namespace LandaDex.Marcas.VAG.TCM
             var container = ((App)Application.Current).Container;
             var apiValidationService = container.Resolve<Models.ApiValidationService>();
             var fileUploadService = container.Resolve<Models.FileUploadService>();
+            var dialogService = container.Resolve<ServicesInterfaces.IDialogService>();
 
-            var dsg_editPage = new dsg_edit(_viewModel!, this, apiValidationService, fileUploadService);
+            var dsg_editPage = new dsg_edit(_viewModel!, this, apiValidationService, fileUploadService, dialogService);
             ContentFrame.Navigate(dsg_editPage);
         }
 
