@@ -47,6 +47,20 @@ public class ClientPaymentTests
     }
 
     [Fact]
+    public async Task Staff_reading_of_a_ticket_after_a_pix_order_has_its_payment_status_and_provider()
+    {
+        var client = await ClientAreaSession.SignInAsync(_server, "cliente@talbevio.test");
+        await client.ApiService.GeneratePagarmePaymentAsync(2, "pagarme_pix");
+        var order = await client.ApiService.CheckPaymentStatusAsync(2);
+
+        var staff = await ClientAreaSession.SignInAsync(_server, "staff@talbevio.test");
+        var ticket = await staff.TicketDetails.GetTicketDetailsAsync(2);
+
+        Assert.NotNull(order.Status);
+        Assert.Equal((order.OrderId, order.Status, "pagarme_pix"), (ticket.PaymentOrderId, ticket.PaymentStatus, ticket.PaymentProvider));
+    }
+
+    [Fact]
     public async Task Payment_of_an_unknown_ticket_fails_with_the_server_message()
     {
         var area = await ClientAreaSession.SignInAsync(_server, "cliente@talbevio.test");

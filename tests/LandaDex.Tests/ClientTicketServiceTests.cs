@@ -34,6 +34,24 @@ public class ClientTicketServiceTests
     }
 
     [Fact]
+    public async Task Files_in_the_create_request_are_uploaded_to_the_new_ticket()
+    {
+        var area = await ClientAreaSession.SignInAsync(_server, "cliente@talbevio.test");
+        var files = new List<string>();
+        foreach (var name in new[] { "dump.bin", "foto.png" })
+        {
+            files.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + name));
+            await File.WriteAllBytesAsync(files[^1], new byte[] { 1, 2, 3 });
+        }
+
+        var created = await area.Tickets.CreateTicketAsync(new ClientServiceRequest { Description = "Com anexos", Attachments = files });
+
+        var detail = await area.TicketDetails.GetTicketDetailsAsync(created!.Id);
+        Assert.Equal(files.Select(Path.GetFileName), detail.Attachments.Select(a => a.FileName));
+        files.ForEach(File.Delete);
+    }
+
+    [Fact]
     public async Task My_tickets_come_a_page_at_a_time_filtered_by_status_and_by_search()
     {
         var area = await ClientAreaSession.SignInAsync(_server, "cliente@talbevio.test");

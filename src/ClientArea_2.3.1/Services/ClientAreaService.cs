@@ -122,6 +122,7 @@ namespace LandaDex.Models.ClientArea.Services
                 {
                     _AreaStatus.IsAuthenticated = false;
                     _AreaStatus.ErrorMessage = "Usu?rio nao est? autenticado no sistema principal";
+                    OnAreaInitialized(false, _AreaStatus.ErrorMessage);
                     return false;
                 }
 
@@ -136,6 +137,7 @@ namespace LandaDex.Models.ClientArea.Services
                 {
                     _AreaStatus.IsAuthenticated = false;
                     _AreaStatus.ErrorMessage = "Usu?rio nao tem permiss?o para acessar a ?rea do cliente";
+                    OnAreaInitialized(false, _AreaStatus.ErrorMessage);
                     return false;
                 }
 
@@ -150,6 +152,7 @@ namespace LandaDex.Models.ClientArea.Services
                 _AreaStatus.IsOnline = true;
                 _AreaStatus.ErrorMessage = null;
 
+                OnAreaInitialized(true);
                 return true;
             }
             catch (Exception ex)
@@ -158,6 +161,7 @@ namespace LandaDex.Models.ClientArea.Services
                 _AreaStatus.IsOnline = false;
                 _AreaStatus.ErrorMessage = ex.Message;
                 
+                OnAreaInitialized(false, _AreaStatus.ErrorMessage);
                 return false;
             }
         }

@@ -8,6 +8,8 @@ using LandaDex.CoreServices.Navigation;
 using LandaDex.Models.ClientArea;
 using LandaDex.Models.ClientArea.Services;
 using Prism.Regions;
+using MaterialDesignThemes.Wpf;
+using LandaDex.Views.ClientArea.Dialogs;
 
 namespace LandaDex.ViewModels.ClientArea
 {
@@ -166,10 +168,19 @@ namespace LandaDex.ViewModels.ClientArea
             }
         }
 
-        private void CreateNewTicket()
+        private async void CreateNewTicket()
         {
             try
             {
+                // Mesma verificacao do dashboard: perfil completo (dados frescos do backend) antes de criar ticket
+                await _clientAreaService.RefreshUserDataAsync();
+                if (!ValidateProfileComplete(out var missingFields))
+                {
+                    if (await DialogHost.Show(new ProfileIncompleteDialog(missingFields), ClientAreaDialogHost.Identifier) is true)
+                        _regionManager.RequestNavigate("MainRegion", "ClientArea/Profile");
+                    return;
+                }
+
                 ShowSuccess("Navegando para criacao de ticket...");
                 _regionManager.RequestNavigate("MainRegion", "ClientArea/Tickets/Create");
             }

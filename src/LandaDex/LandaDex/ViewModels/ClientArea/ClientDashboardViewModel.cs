@@ -333,7 +333,7 @@ namespace LandaDex.ViewModels.ClientArea
             {
                 TotalPages = 1;
                 HasNextPage = false;
-                HasPreviousPage = false;
+                HasPreviousPage = CurrentPage > 1;
                 return;
             }
 

@@ -218,7 +218,7 @@ namespace LandaDex.Models.ClientArea.Services
             foreach (var prop in properties)
             {
                 var value = prop.GetValue(data);
-                if (value != null)
+                if (value != null && value is not List<string>)
                 {
                     var fieldName = ConvertToSnakeCase(prop.Name);
                     

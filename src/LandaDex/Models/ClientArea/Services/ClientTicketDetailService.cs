@@ -433,6 +433,8 @@ namespace LandaDex.Models.ClientArea.Services
                                 DateTime.Parse(scheduleElement.GetString()) : (DateTime?)null,
                     PaymentAmount = SafeGetDecimal(element, "payment_amount"),
                     PaymentCurrency = element.TryGetProperty("payment_currency", out var currencyElement) ? currencyElement.GetString() : "",
+                    PaymentStatus = element.TryGetProperty("payment_status", out var paymentStatusElement) ? paymentStatusElement.GetString() : "",
+                    PaymentProvider = element.TryGetProperty("payment_provider", out var providerElement) ? providerElement.GetString() : "",
                     PaymentLinkUrl = element.TryGetProperty("payment_link_url", out var linkUrlElement) ? linkUrlElement.GetString() : "",
                     PaymentQrCode = element.TryGetProperty("payment_qr_code", out var qrElement) ? qrElement.GetString() : "",
                     PaymentQrCodeUrl = element.TryGetProperty("payment_qr_code_url", out var qrUrlElement) ? qrUrlElement.GetString() : "",

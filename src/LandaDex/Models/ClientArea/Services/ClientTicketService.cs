@@ -356,6 +356,8 @@ namespace LandaDex.Models.ClientArea.Services
                 
                 if (response?.Success == true)
                 {
+                    if (request.Attachments.Count > 0)
+                        await _clientAreaService.TicketDetails.UploadAttachmentsAsync(response.Data.Id, request.Attachments);
                     return response.Data;
                 }
                 else
