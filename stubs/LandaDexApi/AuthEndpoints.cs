@@ -14,7 +14,7 @@ internal static class AuthEndpoints
 
         v1.MapGet("/version/", () => Results.Json(new { version = store.RequiredVersion }));
 
-        // The licence server always refuses: the right password gets license_valid:false and no tokens.
+        // The licence server always refuses: the right password gets license_valid:false, an error naming the licence and no tokens.
         v1.MapPost("/auth/login/", async (HttpRequest request) =>
         {
             var fields = await Http.ReadFields(request);
@@ -24,6 +24,7 @@ internal static class AuthEndpoints
             return Results.Json(new Dictionary<string, object?>
             {
                 ["license_valid"] = false,
+                ["error"] = "Licenca nao encontrada para esta conta",
                 ["email"] = account.Email,
                 ["cpf_required"] = false,
                 ["machine_id"] = null,

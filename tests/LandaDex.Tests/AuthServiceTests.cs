@@ -32,7 +32,7 @@ public class AuthServiceTests
 
         Assert.False(result.Success);
         Assert.Equal(AuthErrorType.InvalidCredentials, result.ErrorType);
-        Assert.Equal("Credenciais invalidas ou licenca nao encontrada.", result.ErrorMessage);
+        Assert.Equal("Licenca nao encontrada para esta conta", result.ErrorMessage);
         Assert.False(auth.IsAuthenticated);
         Assert.Null(auth.CurrentState.AccessToken);
     }

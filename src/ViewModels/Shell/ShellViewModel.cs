@@ -20,15 +20,19 @@ namespace LandaDex.ViewModels.Shell
         public const string DialogHostIdentifier = "RootDialog";
 
         private readonly IRegionManager _regionManager;
+        private readonly Models.ClientArea.Services.ClientAreaService _clientAreaService;
         private bool _isNavigationVisible;
 
         public ShellViewModel(
             IAuthService authService,
             INavigationService navigationService,
             IStateManager stateManager,
-            IRegionManager regionManager) : base(authService, navigationService, stateManager)
+            IRegionManager regionManager,
+            Models.ClientArea.Services.ClientAreaService clientAreaService) : base(authService, navigationService, stateManager)
         {
             _regionManager = regionManager;
+            _clientAreaService = clientAreaService;
+            authService.AuthStateChanged += (s, e) => OnPropertyChanged(nameof(IsAuthenticated));
             ToggleNavigationCommand = new RelayCommand(() => IsNavigationVisible = !IsNavigationVisible);
             NavigateCommand = new RelayCommand<string>(Navigate);
             LogoutCommand = new RelayCommand(async () => await LogoutAsync());
@@ -42,6 +46,11 @@ namespace LandaDex.ViewModels.Shell
             get => _isNavigationVisible;
             set => SetProperty(ref _isNavigationVisible, value);
         }
+
+        /// <summary>
+        /// Indica se há sessão autenticada: sem ela a barra de navegação (menu, voltar, início, avançar) fica desativada
+        /// </summary>
+        public bool IsAuthenticated => AuthService.IsAuthenticated;
 
         public ICommand ToggleNavigationCommand { get; }
 
@@ -84,6 +93,7 @@ namespace LandaDex.ViewModels.Shell
                 return;
 
             await AuthService.LogoutAsync();
+            await _clientAreaService.LogoutAsync();
             NavigationService.ClearHistory();
             _regionManager.RequestNavigate("MainRegion", "LoginView");
         }

@@ -1,6 +1,7 @@
 // Stand-in for Prism.Regions.RegionManager (Prism is not served). A region is a Frame named by the attached
 // property RegionName; navigating builds the view registered under the target name through the container
-// (or reuses the current one when it asks to be reused) and shows it in that Frame.
+// (or reuses the current one when it asks to be reused) and shows it in that Frame, with the navigation parameters as
+// the Frame navigation's extra data (so the program's history can record them, as Prism's region journal does).
 using System.Windows;
 using System.Windows.Controls;
 using Prism.Ioc;
@@ -66,7 +67,7 @@ public class RegionManager : IRegionManager
             if (!ReferenceEquals(view, current))
             {
                 region.Current = view;
-                region.Frame.Navigate(view);
+                region.Frame.Navigate(view, parameters);
             }
 
             foreach (var aware in NavigationAwareParts(view))

@@ -456,9 +456,8 @@ namespace LandaDex.ViewModels.Auth
 
         private void NavigateToMainScreen()
         {
-            // Navegar para WelcomePage
-            var welcomePage = new Views.WelcomePage();
-            NavigationService.NavigateToPage(welcomePage);
+            // Navegar para WelcomePage (rota "Home"; o histórico recomeça nela)
+            NavigationService.NavigateToHome();
         }
 
         private async Task OnForgotPasswordAsync()

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Prism.Ioc;
+using Prism.Regions;
 
 namespace LandaDex.CoreServices.Navigation
 {
@@ -15,6 +16,7 @@ namespace LandaDex.CoreServices.Navigation
         private Frame _mainFrame;
         private readonly IContainerProvider _container;
         private Page? _pageNavigatedHere;
+        private NavigationParameters? _currentParameters;
         private NavigationState _currentState;
         private readonly Dictionary<string, Type> _routeRegistry;
         private readonly List<NavigationItem> _favorites;
@@ -84,6 +86,8 @@ namespace LandaDex.CoreServices.Navigation
             _mainFrame = frame;
             _mainFrame.Navigated += OnFrameNavigated;
             _mainFrame.NavigationFailed += OnFrameNavigationFailed;
+            // O histórico é o deste serviço: voltar/avançar pelo diário do próprio Frame (teclado, mouse) não passa por ele
+            _mainFrame.Navigating += (s, e) => e.Cancel = e.NavigationMode is NavigationMode.Back or NavigationMode.Forward;
         }
 
         /// <summary>
@@ -133,7 +137,7 @@ namespace LandaDex.CoreServices.Navigation
                 // Add current route to back stack safely
                 if (!string.IsNullOrEmpty(_currentState.CurrentRoute))
                 {
-                    _currentState.BackStack.Push(_currentState.CurrentRoute);
+                    _currentState.BackStack.Push((_currentState.CurrentRoute, _currentParameters));
                 }
 
                 // Clear forward stack
@@ -259,7 +263,7 @@ namespace LandaDex.CoreServices.Navigation
                 // Add current route to back stack
                 if (!string.IsNullOrEmpty(_currentState.CurrentRoute))
                 {
-                    _currentState.BackStack.Push(_currentState.CurrentRoute);
+                    _currentState.BackStack.Push((_currentState.CurrentRoute, _currentParameters));
                 }
 
                 // Clear forward stack
@@ -292,14 +296,14 @@ namespace LandaDex.CoreServices.Navigation
 
                 if (!string.IsNullOrEmpty(_currentState.CurrentRoute))
                 {
-                    _currentState.ForwardStack.Push(_currentState.CurrentRoute);
+                    _currentState.ForwardStack.Push((_currentState.CurrentRoute, _currentParameters));
                 }
 
                 // Get previous route از Top of Stack
-                var previousRoute = _currentState.BackStack.Pop();
+                var (previousRoute, previousParameters) = _currentState.BackStack.Pop();
 
                 // Navigate to previous route
-                NavigateToWithoutHistory(previousRoute);
+                NavigateToWithoutHistory(previousRoute, previousParameters);
             }
             catch (Exception)
             {
@@ -320,14 +324,14 @@ namespace LandaDex.CoreServices.Navigation
                 // اول Push فعلی، سپس Pop بعدی
                 if (!string.IsNullOrEmpty(_currentState.CurrentRoute))
                 {
-                    _currentState.BackStack.Push(_currentState.CurrentRoute);
+                    _currentState.BackStack.Push((_currentState.CurrentRoute, _currentParameters));
                 }
 
                 // Get next route
-                var nextRoute = _currentState.ForwardStack.Pop();
+                var (nextRoute, nextParameters) = _currentState.ForwardStack.Pop();
 
                 // Navigate to next route
-                NavigateToWithoutHistory(nextRoute);
+                NavigateToWithoutHistory(nextRoute, nextParameters);
             }
             catch (Exception)
             {
@@ -351,6 +355,7 @@ namespace LandaDex.CoreServices.Navigation
         {
             _currentState.BackStack.Clear();
             _currentState.ForwardStack.Clear();
+            _currentState.CurrentRoute = null;
         }
 
         /// <summary>
@@ -422,7 +427,7 @@ namespace LandaDex.CoreServices.Navigation
         /// <summary>
         /// ناوبری بدون اضافه کردن به تاریخچه
         /// </summary>
-        private void NavigateToWithoutHistory(string route)
+        private void NavigateToWithoutHistory(string route, NavigationParameters? parameters)
         {
             try
             {
@@ -434,12 +439,9 @@ namespace LandaDex.CoreServices.Navigation
                 // Try to navigate to page
                 if (_routeRegistry.TryGetValue(route, out var pageType))
                 {
-                    var page = _container.Resolve(pageType) as Page;
-                    if (page != null)
-                    {
-                        _pageNavigatedHere = page;
-                        _mainFrame.Navigate(page);
-                    }
+                    // Volta pela região com os parâmetros registrados: a página recebe OnNavigatedTo como na primeira vez
+                    _currentParameters = parameters;
+                    _container.Resolve<IRegionManager>().RequestNavigate("MainRegion", route, parameters ?? new NavigationParameters());
                 }
                 else
                 {
@@ -482,6 +484,7 @@ namespace LandaDex.CoreServices.Navigation
             _currentState.Module = module;
             _currentState.Operation = operation;
             _currentState.Parameters = parameters;
+            _currentParameters = null;
 
             // Trigger event
             OnNavigated(oldRoute, route);
@@ -539,9 +542,10 @@ namespace LandaDex.CoreServices.Navigation
                 return;
 
             if (!string.IsNullOrEmpty(_currentState.CurrentRoute))
-                _currentState.BackStack.Push(_currentState.CurrentRoute);
+                _currentState.BackStack.Push((_currentState.CurrentRoute, _currentParameters));
             _currentState.ForwardStack.Clear();
             ParseRoute(route);
+            _currentParameters = e.ExtraData as NavigationParameters;
             AddToRecent(route);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Prism.Regions;
 
 namespace LandaDex.CoreServices.Navigation
 {
@@ -41,12 +42,12 @@ namespace LandaDex.CoreServices.Navigation
         /// <summary>
         /// Stack برای back navigation
         /// </summary>
-        public Stack<string> BackStack { get; set; } = new Stack<string>();
+        public Stack<(string Route, NavigationParameters? Parameters)> BackStack { get; set; } = new();
 
         /// <summary>
         /// Stack برای forward navigation
         /// </summary>
-        public Stack<string> ForwardStack { get; set; } = new Stack<string>();
+        public Stack<(string Route, NavigationParameters? Parameters)> ForwardStack { get; set; } = new();
 
         /// <summary>
         /// دریافت breadcrumb کامل
