@@ -533,8 +533,8 @@ namespace LandaDex.CoreServices.Navigation
         /// </summary>
         private void OnFrameNavigated(object sender, NavigationEventArgs e)
         {
-            // Página aberta pela região do Prism (RequestNavigate): registrar no mesmo histórico
-            if (ReferenceEquals(e.Content, _pageNavigatedHere) || e.Content == null)
+            // Página aberta pela região do Prism (RequestNavigate): registrar no mesmo histórico (não as dos Frames internos)
+            if (ReferenceEquals(e.Content, _pageNavigatedHere) || e.Content == null || !ReferenceEquals(e.Navigator, _mainFrame))
                 return;
 
             var route = _routeRegistry.FirstOrDefault(r => r.Value == e.Content.GetType()).Key;
