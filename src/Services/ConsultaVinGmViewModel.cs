@@ -42,7 +42,7 @@ public class ConsultaVinGmViewModel : BaseViewModel
             NotificationService.ShowError("Informe um VIN valido (17 caracteres alfanumericos).", 6);
             return;
         }
-        UrlParaNavegar = AppConfig.GetSetting("KeplacaBaseUrl") + "/chassi/" + vin.ToUpperInvariant();
+        UrlParaNavegar = KeplacaService.UrlConsulta(vin);
     }
 
     private void AbrirNoNavegador()

@@ -51,6 +51,6 @@ namespace LandaDex.CoreServices.Vin
         public void AbrirNoNavegador(string vin) =>
             Process.Start(new ProcessStartInfo(UrlConsulta(vin)) { UseShellExecute = true });
 
-        private static string UrlConsulta(string vin) => $"{AppConfig.GetSetting("KeplacaBaseUrl")}/chassi/{vin.Trim().ToUpperInvariant()}";
+        public static string UrlConsulta(string vin) => $"{AppConfig.GetSetting("KeplacaBaseUrl")}/chassi/{vin.Trim().ToUpperInvariant()}";
     }
 }
