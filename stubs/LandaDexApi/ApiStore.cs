@@ -36,6 +36,7 @@ public sealed class ApiStore
     internal List<Account> Accounts { get; }
     internal List<Ticket> Tickets { get; }
     internal List<PaymentOrder> Orders { get; } = new();
+    internal List<PasswordReset> PasswordResets { get; } = new();
 
     /// <summary>Test-only: opens a session for a seeded account (login never hands out tokens); returns its access token.</summary>
     public string CreateSession(string email, string machineId)
@@ -98,6 +99,16 @@ public sealed class ApiStore
     {
         lock (Gate)
             return accessToken == null ? null : _byAccess.GetValueOrDefault(accessToken);
+    }
+
+    /// <summary>Ends the session: its access and refresh tokens stop working.</summary>
+    internal void EndSession(Session session)
+    {
+        lock (Gate)
+        {
+            _byAccess.Remove(session.AccessToken);
+            _byRefresh.Remove(session.RefreshToken);
+        }
     }
 
     /// <summary>A new access token for a known refresh token; the session's old access token stops working.</summary>

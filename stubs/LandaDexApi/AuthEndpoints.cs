@@ -1,6 +1,6 @@
 namespace LandaDexApi;
 
-/// <summary>Login, session, refresh, activation, fiscal document, VIN permission, quota, maintenance and version.</summary>
+/// <summary>Login, password reset, session, refresh, logout, activation, fiscal document, VIN permission, quota, maintenance and version.</summary>
 internal static class AuthEndpoints
 {
     internal static void Map(WebApplication app)
@@ -35,6 +35,21 @@ internal static class AuthEndpoints
             });
         });
 
+        // "Esqueci minha senha": the stand-in sends no mail; it records the request of a registered account and answers
+        // every e-mail alike.
+        app.MapGet("/accounts/password_reset/", () => ResetPage(null));
+
+        app.MapPost("/accounts/password_reset/", async (HttpRequest request) =>
+        {
+            var email = (await Http.ReadFields(request))["email"];
+            if (email == null)
+                return ResetPage("Informe o seu e-mail.");
+            if (store.FindAccount(email) is { } account)
+                lock (store.Gate)
+                    store.PasswordResets.Add(new PasswordReset(account.Email, DateTimeOffset.UtcNow));
+            return Page("<p>Se o e-mail estiver cadastrado, as instrucoes para redefinir a senha foram enviadas.</p>");
+        });
+
         // Machine activation is the licence server's: refused.
         v1.MapPost("/client/register/", () =>
             Results.Json(new { error = "Ativacao indisponivel: licenca nao encontrada" }, statusCode: 403));
@@ -45,6 +60,12 @@ internal static class AuthEndpoints
             return access == null
                 ? Results.Json(new { detail = "Refresh token invalido ou expirado" }, statusCode: 401)
                 : Results.Json(new { access });
+        });
+
+        app.MapGroup("/api/auth").RequireBearer().MapPost("/logout/", (HttpContext context) =>
+        {
+            store.EndSession(Http.SessionOf(context));
+            return Results.Json(new { success = true });
         });
 
         auth.MapGet("/auth/session/", (HttpContext context) =>
@@ -95,4 +116,10 @@ internal static class AuthEndpoints
             return Results.Json(new { daily_requests = used, max_requests_per_day = max });
         });
     }
+
+    private static IResult ResetPage(string? message) => Page((message == null ? "" : $"<p>{message}</p>")
+        + "<form method=\"post\"><input name=\"email\" type=\"email\"><button>Enviar</button></form>");
+
+    private static IResult Page(string body) =>
+        Results.Content($"<html><body><h1>Redefinir senha</h1>{body}</body></html>", "text/html");
 }

@@ -150,3 +150,5 @@ public sealed class PaymentOrder
 public sealed record UploadedFile(string FieldName, string FileName, byte[] Data);
 
 public sealed record Upload(int Id, string AccountEmail, string IngestionType, IReadOnlyList<UploadedFile> Files, string? Vin, DateTimeOffset CreatedAt);
+
+public sealed record PasswordReset(string AccountEmail, DateTimeOffset CreatedAt);

@@ -16,6 +16,9 @@
 //   POST /api/v1/files/upload/                (Bearer) multipart ingestion_type, file[, third] -> {success, upload_id}; one request
 //   POST /api/v1/files/gm/                    (Bearer) JSON {motor, vin, carro, ingestion_type, dados_categoria_operacao} -> file bytes; one request
 //   POST /api/v1/files/pre-validate/          (Bearer) JSON {ingestion_type} -> always 403
+//   GET  /accounts/password_reset/            -> HTML form (email); POST records a registered account's request (no
+//                                                mail is sent) and answers every e-mail with the same page
+//   POST /api/auth/logout/                    (Bearer) -> {success}; the session's tokens are refused afterwards
 //
 // Run: dotnet run --project stubs/LandaDexApi   (tests host it in-process through LandaDexApiHost.Build(0)).
 

@@ -36,4 +36,15 @@ public class ClientProfileServiceTests
         Assert.Null(area.CurrentUser);
         Assert.Null(await area.Profile.GetProfileAsync());
     }
+    [Fact]
+    public async Task After_logout_the_session_token_is_refused()
+    {
+        var token = _server.Store.CreateSession("cliente@talbevio.test", "machine-logout");
+        var area = await ClientAreaSession.SignInWithTokenAsync(token);
+        Assert.NotNull(area.CurrentUser);
+
+        await area.LogoutAsync();
+
+        Assert.Null(await (await ClientAreaSession.SignInWithTokenAsync(token)).Profile.GetProfileAsync());
+    }
 }
