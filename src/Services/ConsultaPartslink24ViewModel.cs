@@ -27,7 +27,7 @@ public class ConsultaPartslink24ViewModel : BaseViewModel, INavigationAware
     private bool _temResultado;
     private List<Partslink24CookieItem> _cookies = new();
 
-    private static string BaseUrl => AppConfig.GetSetting("Partslink24BaseUrl");
+    private static string BaseUrl => Partslink24Service.BaseUrl;
     private static string UrlLogin => BaseUrl + "/user/login.do";
 
     public string Vin

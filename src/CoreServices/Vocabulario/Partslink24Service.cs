@@ -30,7 +30,7 @@ namespace LandaDex.CoreServices.Vin
             ("landrover_parts", "SAL"), ("opel_parts", "W0L W0V"), ("dacia_parts", "UU1"), ("mmc_parts", "JMB JA3 JA4 93X"),
         }.SelectMany(m => m.Item2.Split(' ').Select(wmi => (wmi, service: m.Item1))).ToDictionary(p => p.wmi, p => p.service);
 
-        private static string BaseUrl => AppConfig.GetSetting("Partslink24BaseUrl");
+        public static string BaseUrl => AppConfig.GetSetting("Partslink24BaseUrl");
 
         public bool ValidarVin(string vin) => Regex.IsMatch(vin?.Trim() ?? "", "^[A-Za-z0-9]{17}$");
 
