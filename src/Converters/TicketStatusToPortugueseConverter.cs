@@ -40,6 +40,7 @@ namespace LandaDex.Converters
                     "FINALIZADO" => ClientTicketStatus.Resolved,
                     "FECHADO" => ClientTicketStatus.Closed,
                     "CANCELADO" => ClientTicketStatus.Cancelled,
+                    "TODOS" => ClientTicketStatus.All,
                     _ => ClientTicketStatus.Open
                 };
             }

@@ -84,7 +84,7 @@ namespace LandaDex.Helpers
         {
             try
             {
-                return GenerateQrCodeFromUrlAsync(url).GetAwaiter().GetResult();
+                return System.Threading.Tasks.Task.Run(() => GenerateQrCodeFromUrlAsync(url)).GetAwaiter().GetResult();
             }
             catch (Exception)
             {
@@ -127,7 +127,7 @@ namespace LandaDex.Helpers
         {
             try
             {
-                return GenerateQrCodeSmartAsync(qrCode, width, height).GetAwaiter().GetResult();
+                return System.Threading.Tasks.Task.Run(() => GenerateQrCodeSmartAsync(qrCode, width, height)).GetAwaiter().GetResult();
             }
             catch (Exception)
             {

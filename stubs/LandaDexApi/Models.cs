@@ -83,6 +83,7 @@ public sealed class Ticket
     public string? ModuleType { get; set; }
     public bool? ModuleIsNew { get; set; }
     public string? PartNumber { get; set; }
+    public string? SoftwareNumber { get; set; }
     public string? AnydeskId { get; set; }
     public string? DtcCodes { get; set; }
     public string? ScheduleAt { get; set; }

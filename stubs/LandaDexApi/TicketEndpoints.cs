@@ -189,7 +189,7 @@ internal static class TicketEndpoints
                 Id = store.NextId(), OwnerEmail = account.Email, Title = title.Length > 0 ? title : "Novo chamado",
                 Description = description, ServiceId = f["service_id"], ServiceName = serviceName,
                 CarBrand = f["car_brand"], CarModel = f["car_model"], CarYear = int.TryParse(f["car_year"], out var year) ? year : null,
-                ModuleType = f["module_type"], PartNumber = f["part_number"], ChassisVin = f["chassis_vin"], AnydeskId = f["anydesk_id"],
+                ModuleType = f["module_type"], PartNumber = f["part_number"], SoftwareNumber = f["software_number"], ChassisVin = f["chassis_vin"], AnydeskId = f["anydesk_id"],
                 DtcCodes = dtc.Length > 0 ? dtc : null,
                 ScheduleAt = DateTime.TryParse(schedule, CultureInfo.InvariantCulture, out var when) ? when.ToString("s") : null,
                 TechnicianName = account.Profile.TechnicianName, TechnicianPhone = account.Profile.TechnicianPhone,

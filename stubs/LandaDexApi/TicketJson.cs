@@ -35,7 +35,7 @@ internal static class TicketJson
             customer_notes = t.CustomerNotes, admin_notes = t.AdminNotes,
             created_at = t.CreatedAt, updated_at = t.UpdatedAt, completed_at = t.CompletedAt, schedule_at = t.ScheduleAt,
             car_brand = t.CarBrand, car_model = t.CarModel, car_year = t.CarYear, chassis_vin = t.ChassisVin,
-            module_type = t.ModuleType, module_is_new = t.ModuleIsNew, part_number = t.PartNumber, anydesk_id = t.AnydeskId,
+            module_type = t.ModuleType, module_is_new = t.ModuleIsNew, part_number = t.PartNumber, software_number = t.SoftwareNumber, anydesk_id = t.AnydeskId,
             technician_name = t.TechnicianName, technician_phone = t.TechnicianPhone, dtc_codes = t.DtcCodes,
             payment_amount = t.PaymentAmount, payment_currency = t.PaymentAmount == null ? null : "BRL",
             payment_status = order?.CurrentStatus, payment_provider = order?.Provider, payment_order_id = order?.OrderId,

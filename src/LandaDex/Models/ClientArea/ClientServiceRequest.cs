@@ -13,6 +13,7 @@ namespace LandaDex.Models.ClientArea
         public int? CarYear { get; set; }
         public string? ModuleType { get; set; }
         public string? PartNumber { get; set; }
+        public string? SoftwareNumber { get; set; }
         public string? ChassisVin { get; set; }
         public string? AnydeskId { get; set; }
         public string[]? DtcCodes { get; set; }

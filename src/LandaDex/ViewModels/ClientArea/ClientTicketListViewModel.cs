@@ -44,6 +44,7 @@ namespace LandaDex.ViewModels.ClientArea
             {
                 if (SetProperty(ref _selectedStatus, value))
                 {
+                    CurrentPage = 1;
                     _ = FilterTicketsAsync();
                 }
             }
@@ -56,6 +57,7 @@ namespace LandaDex.ViewModels.ClientArea
             {
                 if (SetProperty(ref _searchTerm, value))
                 {
+                    CurrentPage = 1;
                     _ = SearchTicketsAsync();
                 }
             }

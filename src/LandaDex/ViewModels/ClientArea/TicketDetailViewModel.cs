@@ -1068,7 +1068,7 @@ namespace LandaDex.ViewModels.ClientArea
                 // Preparar QR Code se for PIX (fora da thread de UI)
                 if (provider == "pagarme_pix")
                 {
-                    string? qrCodeToUse = Ticket.PaymentQrCode ?? Ticket.PaymentQrCodeUrl;
+                    string? qrCodeToUse = string.IsNullOrWhiteSpace(Ticket.PaymentQrCode) ? Ticket.PaymentQrCodeUrl : Ticket.PaymentQrCode;
                     
                     if (!string.IsNullOrWhiteSpace(qrCodeToUse))
                     {
@@ -1143,8 +1143,7 @@ namespace LandaDex.ViewModels.ClientArea
         {
             if (navigationContext.Parameters.ContainsKey("TicketId"))
             {
-                _ticketId = navigationContext.Parameters.GetValue<int>("TicketId");
-                TicketId = _ticketId;
+                TicketId = navigationContext.Parameters.GetValue<int>("TicketId");
                 LoadDataAsync();
             }
             else

@@ -306,7 +306,7 @@ namespace LandaDex.ViewModels.ClientArea
             get => _telegram;
             set
             {
-                var validatedValue = ValidateLettersAndNumbers(value, 30);
+                var validatedValue = ValidateLettersAndNumbers(value, 30, "_.");
                 if (_telegram != validatedValue)
                 {
                     _telegram = validatedValue;
@@ -323,7 +323,7 @@ namespace LandaDex.ViewModels.ClientArea
             get => _instagram;
             set
             {
-                var validatedValue = ValidateLettersAndNumbers(value, 30);
+                var validatedValue = ValidateLettersAndNumbers(value, 30, "_.");
                 if (_instagram != validatedValue)
                 {
                     _instagram = validatedValue;
@@ -671,17 +671,17 @@ namespace LandaDex.ViewModels.ClientArea
         }
 
         /// <summary>
-        /// Aceita letras, números e espaços, com limite de caracteres
+        /// Aceita letras, números, espaços e os caracteres extras informados (ex.: "_." dos nomes de usuário), com limite de caracteres
         /// </summary>
-        private string ValidateLettersAndNumbers(string value, int maxLength)
+        private string ValidateLettersAndNumbers(string value, int maxLength, string extraChars = "")
         {
             if (string.IsNullOrEmpty(value))
                 return string.Empty;
 
-            // Aceita letras, números e espaços
+            // Aceita letras, números, espaços e os caracteres extras
             var filtered = System.Text.RegularExpressions.Regex.Replace(
                 value,
-                @"[^a-zA-Z0-9àáâãäåæçèéêëìíîïðñòóôõöøùúûüýÿÀÁÂÃÄÅÆÇÈÉÊËÌÍÎÏÐÑÒÓÔÕÖØÙÚÛÜÝŸ\s]",
+                @"[^a-zA-Z0-9" + extraChars + @"àáâãäåæçèéêëìíîïðñòóôõöøùúûüýÿÀÁÂÃÄÅÆÇÈÉÊËÌÍÎÏÐÑÒÓÔÕÖØÙÚÛÜÝŸ\s]",
                 "");
 
             // Aplica limite de caracteres

@@ -182,7 +182,7 @@ namespace LandaDex.Views.ClientArea
             if (string.IsNullOrEmpty(value)) return string.Empty;
             
             // Manter apenas letras, números e espaços
-            var lettersAndNumbers = Regex.Replace(value, @"[^a-zA-Z0-9aaaaeeioooucaaaaeeiooouc\s]", "");
+            var lettersAndNumbers = Regex.Replace(value, @"[^a-zA-Z0-9áàâãéêíóôõúçÁÀÂÃÉÊÍÓÔÕÚÇ\s]", "");
             
             // Aplicar limite de caracteres
             if (lettersAndNumbers.Length > maxLength)

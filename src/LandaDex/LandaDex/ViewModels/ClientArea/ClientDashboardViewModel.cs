@@ -89,7 +89,7 @@ namespace LandaDex.ViewModels.ClientArea
         public int CurrentPage
         {
             get => _currentPage;
-            set => SetProperty(ref _currentPage, value);
+            set { if (SetProperty(ref _currentPage, value)) OnPropertyChanged(nameof(CurrentPageInfo)); }
         }
 
         private int _pageSize = 5;
@@ -103,7 +103,7 @@ namespace LandaDex.ViewModels.ClientArea
         public int TotalPages
         {
             get => _totalPages;
-            set => SetProperty(ref _totalPages, value);
+            set { if (SetProperty(ref _totalPages, value)) OnPropertyChanged(nameof(CurrentPageInfo)); }
         }
 
         public bool HasNextPage

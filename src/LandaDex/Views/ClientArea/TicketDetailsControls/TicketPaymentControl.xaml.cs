@@ -26,7 +26,11 @@ namespace LandaDex.Views.ClientArea.TicketDetailsControls
             Loaded += (s, e) =>
             {
                 // Modal is now displayed in separate window, not within this control
-                if (DataContext is TicketDetailViewModel vm) { }
+                if (DataContext is TicketDetailViewModel vm)
+                {
+                    vm.PropertyChanged -= ViewModel_PropertyChanged;
+                    vm.PropertyChanged += ViewModel_PropertyChanged;
+                }
             };
 
             Unloaded += (s, e) =>

@@ -886,6 +886,7 @@ namespace LandaDex.ViewModels.ClientArea
                 CarYear = GetFieldValueAsInt("car_year"),
                 ModuleType = GetFieldValue("module_type")?.ToString() ?? "",
                 PartNumber = GetFieldValue("part_number")?.ToString() ?? "",
+                SoftwareNumber = GetFieldValue("software_number")?.ToString() ?? "",
                 ChassisVin = GetFieldValue("chassis_vin")?.ToString() ?? "",
                 AnydeskId = GetFieldValue("anydesk_id")?.ToString() ?? "",
                 DtcCodes = DtcCodes.ToArray(),
@@ -906,6 +907,8 @@ namespace LandaDex.ViewModels.ClientArea
             DynamicFields.Clear();
             FieldValues.Clear();
             Attachments.Clear();
+            DtcCodes.Clear();
+            OnPropertyChanged(nameof(HasDtcCodes));
             ScheduleDate = DateTime.Today.AddDays(1);
             ScheduleTime = new TimeSpan(8, 0, 0);
             ClearMessages();
@@ -1023,7 +1026,7 @@ namespace LandaDex.ViewModels.ClientArea
             if (string.IsNullOrEmpty(value)) return string.Empty;
 
             // Manter apenas letras, números e espaços
-            var validated = System.Text.RegularExpressions.Regex.Replace(value, @"[^a-zA-Z0-9\s]", "");
+            var validated = System.Text.RegularExpressions.Regex.Replace(value, @"[^a-zA-Z0-9áàâãéêíóôõúçÁÀÂÃÉÊÍÓÔÕÚÇ\s]", "");
 
             // Limitar tamanho
             if (validated.Length > maxLength)
