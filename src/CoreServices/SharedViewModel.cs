@@ -39,6 +39,7 @@ namespace LandaDex
                 _modeloCarro = value;
                 OnPropertyChanged(nameof(ModeloCarro));
                 AtualizarTiposMotorDisponiveis();
+                AtualizarVisibilidade();
                 AtualizarTipoMotor();
             }
         }
@@ -267,7 +268,7 @@ namespace LandaDex
 
         private void AtualizarVisibilidade()
         {
-            
+            IsS10Visible = ModeloCarro == "S10";
             if (ModeloCarro == "Captiva")
             {
                 Is6TG1Visible = true;

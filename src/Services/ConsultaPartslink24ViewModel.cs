@@ -286,7 +286,7 @@ public class ConsultaPartslink24ViewModel : BaseViewModel, INavigationAware
             NotificationService.ShowError("Selecione uma marca.", 4);
             return;
         }
-        var url = $"{BaseUrl}/launchCatalog.do?service={MarcaSelecionada.Service}&vin={vin}";
+        var url = $"{BaseUrl}/launchCatalog.do?service={MarcaSelecionada.Service}&vin={Uri.EscapeDataString(vin)}";
         try
         {
             Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });

@@ -30,6 +30,7 @@ namespace LandaDex.CoreServices.Vin
                 return null;
 
             var campos = Regex.Matches(await resp.Content.ReadAsStringAsync(), "<th>(.*?)</th><td>(.*?)</td>")
+                .DistinctBy(m => WebUtility.HtmlDecode(m.Groups[1].Value))
                 .ToDictionary(m => WebUtility.HtmlDecode(m.Groups[1].Value), m => WebUtility.HtmlDecode(m.Groups[2].Value));
             string Campo(string nome) => campos.GetValueOrDefault(nome, "");
             return new VeiculoKeplacaInfo

@@ -144,7 +144,7 @@ namespace LandaDex.ViewModels.Ford
                         {
                             NotificationService.ShowWarning("Salvamento cancelado.", 3);
                         }
-                    });
+                    }).Task.Unwrap();
                 }
                 else
                 {

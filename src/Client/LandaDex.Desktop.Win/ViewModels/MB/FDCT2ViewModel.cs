@@ -107,12 +107,12 @@ namespace LandaDex.ViewModels.MB
                 var indicesAssinatura2 = FindAllOccurrences(eepromData, pattern2);
 
                 var blocosAssinatura1 = indicesAssinatura1
-                    .Where(idx => (idx + pattern1.Length + chassisOffset + chassisLength) <= eepromData.Length)
+                    .Where(idx => (idx + chassisOffset + chassisLength) <= eepromData.Length)
                     .Select(idx => eepromData.Skip(idx + chassisOffset).Take(chassisLength).ToArray())
                     .ToList();
 
                 var blocosAssinatura2 = indicesAssinatura2
-                    .Where(idx => (idx + pattern2.Length + chassisOffset + chassisLength) <= eepromData.Length)
+                    .Where(idx => (idx + chassisOffset + chassisLength) <= eepromData.Length)
                     .Select(idx => eepromData.Skip(idx + chassisOffset).Take(chassisLength).ToArray())
                     .ToList();
 
@@ -120,6 +120,10 @@ namespace LandaDex.ViewModels.MB
                 if (blocoChassi != null)
                 {
                     ProcessAsciiBlocks(blocoChassi);
+                }
+                else
+                {
+                    VinDisplay = string.Empty;
                 }
             }
             catch (Exception ex)
