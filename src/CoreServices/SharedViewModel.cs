@@ -268,7 +268,7 @@ namespace LandaDex
 
         private void AtualizarVisibilidade()
         {
-            IsS10Visible = ModeloCarro == "S10";
+            IsS10Visible = false;
             if (ModeloCarro == "Captiva")
             {
                 Is6TG1Visible = true;
