@@ -44,8 +44,6 @@ namespace LandaDex.CoreServices.Navigation
             if (_isInitialized)
                 return;
 
-            _routes.Clear();
-
             // ==================== ROTAS PRINCIPAIS ====================
             RegisterHomeAndSpecialRoutes();
             RegisterVAGRoutes();
@@ -264,12 +262,12 @@ namespace LandaDex.CoreServices.Navigation
             return new RouteStatistics
             {
                 TotalRoutes = _routes.Count,
-                VAGRoutes = CountRoutesStartingWith("VAG/") + 1,
-                MBRoutes = CountRoutesStartingWith("MB/") + 1,
-                BMWRoutes = CountRoutesStartingWith("BMW/") + 1,
-                GMRoutes = CountRoutesStartingWith("GM/") + 1,
-                FordRoutes = CountRoutesStartingWith("FORD/") + 1,
-                VolvoRoutes = CountRoutesStartingWith("VOLVO/") + 1,
+                VAGRoutes = CountRoutesStartingWith("VAG/"),
+                MBRoutes = CountRoutesStartingWith("MB/"),
+                BMWRoutes = CountRoutesStartingWith("BMW/"),
+                GMRoutes = CountRoutesStartingWith("GM/"),
+                FordRoutes = CountRoutesStartingWith("FORD/"),
+                VolvoRoutes = CountRoutesStartingWith("VOLVO/"),
                 ClientAreaRoutes = CountRoutesStartingWith("ClientArea/"),
                 SpecialRoutes = 2 // Home e LoginView
             };

@@ -19,6 +19,7 @@ namespace LandaDex.Views.Shell
     {
         private readonly INavigationService _navigationService;
         private readonly IStateManager _stateManager;
+        private EventHandler? _quotaConsumedHandler;
         
         /// <summary>
         /// ViewModel do Shell
@@ -73,7 +74,7 @@ namespace LandaDex.Views.Shell
             }
             
             // Subscrever ao evento de consumo de cota para atualização automática
-            QuotaUpdateService.QuotaConsumed += async (s, args) =>
+            QuotaUpdateService.QuotaConsumed += _quotaConsumedHandler = async (s, args) =>
             {
                 await this.Dispatcher.InvokeAsync(async () =>
                 {
@@ -106,6 +107,9 @@ namespace LandaDex.Views.Shell
         {
             // Salvar estado antes de fechar
             _stateManager.SaveState();
+
+            // O evento de cota é estático: soltar a janela fechada
+            QuotaUpdateService.QuotaConsumed -= _quotaConsumedHandler;
             
             // Dispose do ViewModel
             ViewModel?.Dispose();

@@ -205,11 +205,6 @@ namespace LandaDex.CoreServices.Navigation
                     _pageNavigatedHere = page;
                     _mainFrame.Navigate(page);
                 }
-                else
-                {
-                    // Route not registered, update state anyway
-                    UpdateNavigationState(route, parameters);
-                }
 
                 // Add to recent
                 AddToRecent(route);
@@ -276,6 +271,8 @@ namespace LandaDex.CoreServices.Navigation
                 // update state برای بعدها
                 var routeName = page.GetType().Name;
                 UpdateNavigationState(routeName);
+                // A rota não é registrada: o histórico guarda a própria página para voltar a ela
+                _currentParameters = new NavigationParameters { { nameof(Page), page } };
             }
             catch (Exception ex)
             {
@@ -445,8 +442,13 @@ namespace LandaDex.CoreServices.Navigation
                 }
                 else
                 {
-                    // Route not registered, update state anyway
-                    UpdateNavigationState(route);
+                    // Route not registered (state already updated by ParseRoute): a page from NavigateToPage is shown again
+                    if (parameters != null && parameters.ContainsKey(nameof(Page)))
+                    {
+                        _pageNavigatedHere = parameters.GetValue<Page>(nameof(Page));
+                        _mainFrame.Navigate(_pageNavigatedHere);
+                    }
+                    _currentParameters = parameters;
                 }
             }
             catch (Exception)
@@ -485,6 +487,13 @@ namespace LandaDex.CoreServices.Navigation
             _currentState.Operation = operation;
             _currentState.Parameters = parameters;
             _currentParameters = null;
+            if (parameters != null)
+            {
+                // Guardados para o histórico: voltar/avançar reabre a página com os mesmos parâmetros
+                _currentParameters = new NavigationParameters();
+                foreach (var parameter in parameters)
+                    _currentParameters.Add(parameter.Key, parameter.Value);
+            }
 
             // Trigger event
             OnNavigated(oldRoute, route);
