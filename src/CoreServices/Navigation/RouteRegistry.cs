@@ -44,6 +44,8 @@ namespace LandaDex.CoreServices.Navigation
             if (_isInitialized)
                 return;
 
+            _routes.Clear();
+
             // ==================== ROTAS PRINCIPAIS ====================
             RegisterHomeAndSpecialRoutes();
             RegisterVAGRoutes();
