@@ -37,6 +37,25 @@ public class ClientProfileServiceTests
         Assert.Null(await area.Profile.GetProfileAsync());
     }
     [Fact]
+    public async Task Health_check_fails_while_the_server_is_unreachable()
+    {
+        var url = Environment.GetEnvironmentVariable("LANDADEX_APIBASEURL");
+        Environment.SetEnvironmentVariable("LANDADEX_APIBASEURL", "http://127.0.0.1:1");
+        try
+        {
+            var area = await ClientAreaSession.SignInWithTokenAsync(_server.Store.CreateSession("cliente@talbevio.test", "machine-health"));
+
+            Assert.False(await area.HealthCheckAsync());
+            Assert.False(area.AreaStatus.IsOnline);
+            Assert.NotNull(area.AreaStatus.ErrorMessage);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("LANDADEX_APIBASEURL", url);
+        }
+    }
+
+    [Fact]
     public async Task After_logout_the_session_token_is_refused()
     {
         var token = _server.Store.CreateSession("cliente@talbevio.test", "machine-logout");

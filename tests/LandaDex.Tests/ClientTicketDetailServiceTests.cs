@@ -1,4 +1,5 @@
 using LandaDex.Models.ClientArea;
+using LandaDex.Models.ClientArea.Services;
 using Xunit;
 
 namespace LandaDex.Tests;
@@ -55,6 +56,25 @@ public class ClientTicketDetailServiceTests
         Assert.Contains(await area.TicketDetails.GetTicketAttachmentsAsync(1), a => a.Id == uploaded.Id);
         Assert.Equal(bytes, await area.TicketDetails.DownloadAttachmentAsync(1, uploaded.Id));
         File.Delete(path);
+    }
+
+    [Fact]
+    public void Ticket_page_config_is_read_from_its_file_once_the_service_exists()
+    {
+        var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Talbevio", "ticket_detail_config.json");
+        var saved = File.Exists(path) ? File.ReadAllText(path) : null;
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(new TicketDetailPageConfig { MaxCommentLength = 2000 }));
+        try
+        {
+            var config = new ClientTicketDetailConfigService(new ClientLoggingService());
+
+            Assert.Equal(2000, config.GetCurrentConfig().MaxCommentLength);
+        }
+        finally
+        {
+            if (saved == null) File.Delete(path); else File.WriteAllText(path, saved);
+        }
     }
 
     [Fact]

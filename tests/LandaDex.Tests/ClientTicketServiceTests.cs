@@ -86,6 +86,16 @@ public class ClientTicketServiceTests
     }
 
     [Fact]
+    public async Task An_existing_ticket_is_read_by_its_id()
+    {
+        var area = await ClientAreaSession.SignInAsync(_server, "cliente@talbevio.test");
+
+        var ticket = await area.Tickets.GetMyTicketAsync(1);
+
+        Assert.Equal((1, "Programacao TCM - VW Golf"), (ticket!.Id, ticket.Title));
+    }
+
+    [Fact]
     public async Task A_bad_token_leaves_the_ticket_list_empty()
     {
         var area = await ClientAreaSession.SignInWithTokenAsync("token-invalido");

@@ -329,9 +329,9 @@ namespace LandaDex.Models.ClientArea.Services
                 // Atualizar status
                 _AreaStatus.IsAuthenticated = _authService.IsAuthenticated;
                 _AreaStatus.IsOnline = isOnline;
-                _AreaStatus.ErrorMessage = null;
+                _AreaStatus.ErrorMessage = isOnline ? null : "Servidor nao est? dispon?vel no momento";
                 
-                return true;
+                return isOnline;
             }
             catch (Exception ex)
             {

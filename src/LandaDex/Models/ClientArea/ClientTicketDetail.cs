@@ -66,7 +66,7 @@ namespace LandaDex.Models.ClientArea
 
         // Calculated Properties
         public TimeSpan? ResolutionTime => CompletedAt.HasValue ? CompletedAt.Value - CreatedAt : null;
-        public bool IsOverdue => DueDate.HasValue && DueDate.Value < DateTime.Now && Status != ClientTicketStatus.Resolved && Status != ClientTicketStatus.Closed;
+        public bool IsOverdue => DueDate.HasValue && DueDate.Value < DateTime.Now && Status != ClientTicketStatus.Resolved && Status != ClientTicketStatus.Closed && Status != ClientTicketStatus.Cancelled;
         public bool CanAddComments => Status != ClientTicketStatus.Closed && Status != ClientTicketStatus.Cancelled;
         public bool CanUploadFiles => Status != ClientTicketStatus.Closed && Status != ClientTicketStatus.Cancelled;
         public bool RequiresPayment => Status == ClientTicketStatus.WaitingForCustomer && !string.IsNullOrEmpty(PaymentLinkUrl);

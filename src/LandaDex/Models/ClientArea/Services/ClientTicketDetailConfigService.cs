@@ -16,7 +16,7 @@ namespace LandaDex.Models.ClientArea.Services
         {
             _loggingService = loggingService;
             _currentConfig = GetDefaultConfig();
-            _ = LoadConfigAsync(); // Carregar de forma assíncrona
+            _ = LoadConfigAsync(); // Carregar já na construção, antes de qualquer leitura ou alteração
         }
 
         #region Métodos Públicos
@@ -342,7 +342,7 @@ namespace LandaDex.Models.ClientArea.Services
 
                 if (File.Exists(configPath))
                 {
-                    var jsonContent = await File.ReadAllTextAsync(configPath);
+                    var jsonContent = File.ReadAllText(configPath);
                     var config = JsonSerializer.Deserialize<TicketDetailPageConfig>(jsonContent);
                     
                     if (config != null)

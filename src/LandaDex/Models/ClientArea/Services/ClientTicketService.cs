@@ -111,14 +111,13 @@ namespace LandaDex.Models.ClientArea.Services
                 var endpoint = $"/api/v1/tickets/{ticketId}/";
                 var response = await _apiService.GetAsync<object>(endpoint);
                 
-                if (response != null)
+                if (response is JsonElement responseElement)
                 {
-                    if (response.GetType().GetProperty("success")?.GetValue(response) is bool success && success)
+                    if (responseElement.TryGetProperty("success", out var successProp) && successProp.ValueKind == JsonValueKind.True)
                     {
-                        var ticket = response.GetType().GetProperty("ticket")?.GetValue(response);
-                        if (ticket != null)
+                        if (responseElement.TryGetProperty("ticket", out var ticket))
                         {
-                            return ConvertToClientTicket(ticket);
+                            return ConvertJsonElementToClientTicket(ticket);
                         }
                     }
                 }
@@ -309,7 +308,7 @@ namespace LandaDex.Models.ClientArea.Services
                 var data = new { status = statusString };
                 var response = await _apiService.PutAsync<object>(endpoint, data);
                 
-                if (response?.GetType().GetProperty("success")?.GetValue(response) is bool success && success)
+                if (response is JsonElement responseElement && responseElement.TryGetProperty("success", out var successProp) && successProp.ValueKind == JsonValueKind.True)
                 {
                     return true;
                 }
