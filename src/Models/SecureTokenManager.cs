@@ -226,8 +226,10 @@ namespace LandaDex.Models
             {
                 byte[] encryptedBytes = Convert.FromBase64String(encryptedData);
 
-                // Usar Windows Data Protection API (DPAPI)
-                byte[] decryptedBytes = ProtectedData.Unprotect(encryptedBytes, GetEntropy(), DataProtectionScope.CurrentUser);
+                // Usar Windows Data Protection API (DPAPI); dados gravados antes ainda usam a entropy com a versão do Windows
+                byte[] decryptedBytes;
+                try { decryptedBytes = ProtectedData.Unprotect(encryptedBytes, GetEntropy(), DataProtectionScope.CurrentUser); }
+                catch (CryptographicException) { decryptedBytes = ProtectedData.Unprotect(encryptedBytes, GetEntropy(true), DataProtectionScope.CurrentUser); }
                 return Encoding.UTF8.GetString(decryptedBytes);
             }
             catch (Exception ex)
@@ -239,10 +241,10 @@ namespace LandaDex.Models
         /// <summary>
         /// Gera entropy específica para o usuário/máquina atual
         /// </summary>
-        private static byte[] GetEntropy()
+        private static byte[] GetEntropy(bool includeOsVersion = false)
         {
-            // Entropy única baseada no usuário e máquina
-            var entropy = $"Talbevio_{Environment.MachineName}_{Environment.UserName}_{Environment.OSVersion}";
+            // Entropy única baseada no usuário e máquina (sem a versão do Windows, que muda nas atualizações)
+            var entropy = $"Talbevio_{Environment.MachineName}_{Environment.UserName}" + (includeOsVersion ? $"_{Environment.OSVersion}" : "");
             return Encoding.UTF8.GetBytes(entropy);
         }
 

@@ -118,6 +118,7 @@ public partial class DocumentoFiscalDialog : Window
     {
         var doc = DocumentoTextBox.Text.Trim();
         BtnVerificar.IsEnabled = false;
+        DocumentoTextBox.IsEnabled = false;
         RadioCpf.IsEnabled = false;
         RadioCnpj.IsEnabled = false;
         LoadingDocPanel.Visibility = Visibility.Visible;
@@ -137,9 +138,9 @@ public partial class DocumentoFiscalDialog : Window
                         ? $"CNPJ valido: {info}"
                         : $"CNPJ valido pelo algoritmo. Preencha o endereco manualmente.";
                     MostrarResultadoDoc(true, msg);
-                    if (json != null) PreencherEnderecoDoJson(json);
                     DesbloquearEtapa(2);
                     AtualizarIndicadores(2);
+                    if (json != null) PreencherEnderecoDoJson(json);
                     CepTextBox.Focus();
                 }
                 else
@@ -163,6 +164,7 @@ public partial class DocumentoFiscalDialog : Window
         finally
         {
             LoadingDocPanel.Visibility = Visibility.Collapsed;
+            DocumentoTextBox.IsEnabled = true;
             RadioCpf.IsEnabled = true;
             RadioCnpj.IsEnabled = true;
             if (!_documentoValido) BtnVerificar.IsEnabled = true;
