@@ -86,7 +86,7 @@ namespace LandaDex.Models.ClientArea
         public string Theme { get; set; } = "default";
         public bool DarkMode { get; set; } = false;
         public bool AutoSave { get; set; } = true;
-        public int ItemsPerPage { get; set; } = 10;
+        public int ItemsPerPage { get; set; } = ClientConstants.DefaultPageSize;
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ namespace LandaDex.Models.ClientArea.Services
             
             _httpClient = new HttpClient();
             _httpClient.BaseAddress = new Uri(_baseUrl);
-            _httpClient.Timeout = TimeSpan.FromSeconds(30);
+            _httpClient.Timeout = TimeSpan.FromSeconds(ClientConstants.ApiTimeoutSeconds);
             
             // Headers padrão
             _httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
