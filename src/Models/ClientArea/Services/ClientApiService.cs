@@ -152,8 +152,6 @@ namespace LandaDex.Models.ClientArea.Services
         {
             try
             {
-                var fullUrl = $"{_baseUrl}{endpoint}";
-
                 HttpContent content;
                 if (data != null)
                 {

@@ -37,7 +37,7 @@ namespace LandaDex.Models.ClientArea.Services
                     }
                 };
 
-                var result = await ExecuteAdminActionAsync(ticketId, request);
+                await ExecuteAdminActionAsync(ticketId, request);
                 return true;
             }
             catch (Exception ex)
@@ -80,7 +80,7 @@ namespace LandaDex.Models.ClientArea.Services
                     }
                 };
 
-                var result = await ExecuteAdminActionAsync(ticketId, request);
+                await ExecuteAdminActionAsync(ticketId, request);
                 return true;
             }
             catch (Exception ex)
@@ -174,7 +174,7 @@ namespace LandaDex.Models.ClientArea.Services
                     Parameters = new Dictionary<string, object>()
                 };
 
-                var result = await ExecuteAdminActionAsync(ticketId, request);
+                await ExecuteAdminActionAsync(ticketId, request);
                 return true;
             }
             catch (Exception ex)
@@ -205,7 +205,6 @@ namespace LandaDex.Models.ClientArea.Services
                     }
                 }
 
-                var successCount = results.Values.Count(v => v);
                 return results;
             }
             catch (Exception ex)
@@ -236,7 +235,6 @@ namespace LandaDex.Models.ClientArea.Services
                     }
                 }
 
-                var successCount = results.Values.Count(v => v);
                 return results;
             }
             catch (Exception ex)
