@@ -5,7 +5,7 @@ using System.Text.Json;
 namespace LandaDex.Models.ClientArea.Services
 {
     /// <summary>
-    /// Serviço para ações administrativas em tickets (botões da Seção B)
+    /// Serviço para ações administrativas em tickets
     /// </summary>
     public class ClientTicketAdminService
     {

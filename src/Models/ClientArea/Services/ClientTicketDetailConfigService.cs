@@ -4,7 +4,7 @@ using System.Text.Json;
 namespace LandaDex.Models.ClientArea.Services
 {
     /// <summary>
-    /// Serviço para gerenciar configurações da página de detalhes do ticket (Seção B)
+    /// Serviço para gerenciar configurações da página de detalhes do ticket
     /// </summary>
     public class ClientTicketDetailConfigService
     {
