@@ -24,7 +24,7 @@ namespace LandaDex.Models.ClientArea.Services
         private ClientApiService _mainApiService;
         private bool _isInitialized = false;
         private ClientUserProfile _currentUser;
-        private ClientAreaStatus _AreaStatus;
+        private ClientAreaStatus _areaStatus;
 
         #endregion
 
@@ -43,7 +43,7 @@ namespace LandaDex.Models.ClientArea.Services
         /// <summary>
         /// Status da ?rea do cliente
         /// </summary>
-        public ClientAreaStatus AreaStatus => _AreaStatus;
+        public ClientAreaStatus AreaStatus => _areaStatus;
 
         /// <summary>
         /// Servi?o de tickets
@@ -97,7 +97,7 @@ namespace LandaDex.Models.ClientArea.Services
             _serviceService = new ClientServiceService(_apiService, _loggingService);
             _supportService = new ClientSupportService(_apiService, _loggingService);
             
-            _AreaStatus = new ClientAreaStatus();
+            _areaStatus = new ClientAreaStatus();
         }
 
         #endregion
@@ -120,9 +120,9 @@ namespace LandaDex.Models.ClientArea.Services
                 // Verificar se o usu?rio est? autenticado no sistema principal
                 if (!IsMainSystemAuthenticated())
                 {
-                    _AreaStatus.IsAuthenticated = false;
-                    _AreaStatus.ErrorMessage = "Usu?rio nao est? autenticado no sistema principal";
-                    OnAreaInitialized(false, _AreaStatus.ErrorMessage);
+                    _areaStatus.IsAuthenticated = false;
+                    _areaStatus.ErrorMessage = "Usu?rio nao est? autenticado no sistema principal";
+                    OnAreaInitialized(false, _areaStatus.ErrorMessage);
                     return false;
                 }
 
@@ -135,9 +135,9 @@ namespace LandaDex.Models.ClientArea.Services
                 // Verificar se o usu?rio tem acesso ? ?rea do cliente
                 if (!await _authService.HasClientAreaAccessAsync())
                 {
-                    _AreaStatus.IsAuthenticated = false;
-                    _AreaStatus.ErrorMessage = "Usu?rio nao tem permiss?o para acessar a ?rea do cliente";
-                    OnAreaInitialized(false, _AreaStatus.ErrorMessage);
+                    _areaStatus.IsAuthenticated = false;
+                    _areaStatus.ErrorMessage = "Usu?rio nao tem permiss?o para acessar a ?rea do cliente";
+                    OnAreaInitialized(false, _areaStatus.ErrorMessage);
                     return false;
                 }
 
@@ -148,20 +148,20 @@ namespace LandaDex.Models.ClientArea.Services
                 profiler.Checkpoint("LoadUserData + CheckBackendConnectivity (paralelo)");
 
                 _isInitialized = true;
-                _AreaStatus.IsAuthenticated = true;
-                _AreaStatus.IsOnline = true;
-                _AreaStatus.ErrorMessage = null;
+                _areaStatus.IsAuthenticated = true;
+                _areaStatus.IsOnline = true;
+                _areaStatus.ErrorMessage = null;
 
                 OnAreaInitialized(true);
                 return true;
             }
             catch (Exception ex)
             {
-                _AreaStatus.IsAuthenticated = false;
-                _AreaStatus.IsOnline = false;
-                _AreaStatus.ErrorMessage = ex.Message;
+                _areaStatus.IsAuthenticated = false;
+                _areaStatus.IsOnline = false;
+                _areaStatus.ErrorMessage = ex.Message;
                 
-                OnAreaInitialized(false, _AreaStatus.ErrorMessage);
+                OnAreaInitialized(false, _areaStatus.ErrorMessage);
                 return false;
             }
         }
@@ -174,7 +174,7 @@ namespace LandaDex.Models.ClientArea.Services
         {
             _isInitialized = false;
             _currentUser = null;
-            _AreaStatus = new ClientAreaStatus();
+            _areaStatus = new ClientAreaStatus();
             _apiService.SetAuthToken(null);
             
             return await InitializeAsync(_mainApiService);
@@ -263,17 +263,17 @@ namespace LandaDex.Models.ClientArea.Services
             try
             {
                 var isAvailable = await _apiService.IsServiceAvailableAsync();
-                _AreaStatus.IsOnline = isAvailable;
+                _areaStatus.IsOnline = isAvailable;
                 
                 if (!isAvailable)
                 {
-                    _AreaStatus.ErrorMessage = "Servidor nao est? dispon?vel no momento";
+                    _areaStatus.ErrorMessage = "Servidor nao est? dispon?vel no momento";
                 }
             }
             catch (Exception ex)
             {
-                _AreaStatus.IsOnline = false;
-                _AreaStatus.ErrorMessage = "Erro de conectividade com o servidor";
+                _areaStatus.IsOnline = false;
+                _areaStatus.ErrorMessage = "Erro de conectividade com o servidor";
             }
         }
 
@@ -312,13 +312,13 @@ namespace LandaDex.Models.ClientArea.Services
                 // Primeiro verificar se o usu?rio est? autenticado
                 if (!_authService.IsAuthenticated)
                 {
-                    _AreaStatus.IsAuthenticated = false;
+                    _areaStatus.IsAuthenticated = false;
                     return false;
                 }
 
                 // Verificar conectividade com o backend
                 var isOnline = await _apiService.IsServiceAvailableAsync();
-                _AreaStatus.IsOnline = isOnline;
+                _areaStatus.IsOnline = isOnline;
                 
                 // Se nao tem dados do usu?rio, carregar
                 if (_currentUser == null)
@@ -327,16 +327,16 @@ namespace LandaDex.Models.ClientArea.Services
                 }
                 
                 // Atualizar status
-                _AreaStatus.IsAuthenticated = _authService.IsAuthenticated;
-                _AreaStatus.IsOnline = isOnline;
-                _AreaStatus.ErrorMessage = isOnline ? null : "Servidor nao est? dispon?vel no momento";
+                _areaStatus.IsAuthenticated = _authService.IsAuthenticated;
+                _areaStatus.IsOnline = isOnline;
+                _areaStatus.ErrorMessage = isOnline ? null : "Servidor nao est? dispon?vel no momento";
                 
                 return isOnline;
             }
             catch (Exception ex)
             {
-                _AreaStatus.IsOnline = false;
-                _AreaStatus.ErrorMessage = ex.Message;
+                _areaStatus.IsOnline = false;
+                _areaStatus.ErrorMessage = ex.Message;
                 return false;
             }
         }
@@ -351,7 +351,7 @@ namespace LandaDex.Models.ClientArea.Services
                 await _authService.LogoutAsync();
                 _isInitialized = false;
                 _currentUser = null;
-                _AreaStatus = new ClientAreaStatus();
+                _areaStatus = new ClientAreaStatus();
             }
             catch (Exception ex)
             {
@@ -371,11 +371,11 @@ namespace LandaDex.Models.ClientArea.Services
                 {
                     UserName = _currentUser?.Username,
                     Email = _currentUser?.Email,
-                    IsAuthenticated = _AreaStatus.IsAuthenticated,
+                    IsAuthenticated = _areaStatus.IsAuthenticated,
                     LastLogin = _currentUser?.LastLogin,
                     Features = new
                     {
-                        IsOnline = _AreaStatus.IsOnline,
+                        IsOnline = _areaStatus.IsOnline,
                         IsInitialized = _isInitialized,
                         ApiBaseUrl = _apiService.GetType().GetProperty("BaseUrl")?.GetValue(_apiService)?.ToString()
                     },
