@@ -32,7 +32,7 @@ namespace LandaDex.Models.ClientArea.Services
             
             _httpClient = new HttpClient();
             _httpClient.BaseAddress = new Uri(_baseUrl);
-            _httpClient.Timeout = TimeSpan.FromSeconds(30);
+            _httpClient.Timeout = TimeSpan.FromSeconds(ClientConstants.ApiTimeoutSeconds);
             
             // Headers padrão
             _httpClient.DefaultRequestHeaders.Add("Accept", "application/json");
@@ -152,8 +152,6 @@ namespace LandaDex.Models.ClientArea.Services
         {
             try
             {
-                var fullUrl = $"{_baseUrl}{endpoint}";
-
                 HttpContent content;
                 if (data != null)
                 {
