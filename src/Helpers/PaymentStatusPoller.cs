@@ -131,8 +131,7 @@ namespace LandaDex.Helpers
             try
             {
                 CoreServices.DebugLogger.Log("?? Verificando status de pagamento manualmente...");
-                var result = await checkStatus();
-                return result;
+                return await checkStatus();
             }
             catch (Exception ex)
             {

@@ -609,8 +609,7 @@ namespace LandaDex.ViewModels.ClientArea
             }
 
             // Para todas categorias, usar instrucoes gerais do cenario
-            var instructions = GetInstructionsForCategory(SelectedCategory);
-            Instructions = instructions;
+            Instructions = GetInstructionsForCategory(SelectedCategory);
         }
 
         private void LoadServiceInstructions()
@@ -1457,9 +1456,7 @@ namespace LandaDex.ViewModels.ClientArea
             if (!FieldValues.ContainsKey(fieldName))
                 return null;
                 
-            var value = FieldValues[fieldName];
-            
-            return value;
+            return FieldValues[fieldName];
         }
 
         private int? GetFieldValueAsInt(string fieldName)

@@ -919,8 +919,7 @@ namespace LandaDex.ViewModels.ClientArea
                     async () =>
                     {
                         // Verificar status usando API
-                        var result = await _clientAreaService.ApiService.CheckPaymentStatusAsync(TicketId);
-                        return result;
+                        return await _clientAreaService.ApiService.CheckPaymentStatusAsync(TicketId);
                     },
                     (result) =>
                     {
