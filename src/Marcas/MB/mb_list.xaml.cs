@@ -10,12 +10,11 @@ namespace LandaDex.Marcas.MB
 {
     /// <summary>
     /// Model dashboard for MB list page.
-    /// MIGRAÇÃO MVVM Phase 7: Convertida de AppForm Loader para Prism Module Loader
     /// </summary>
     public partial class mb_list : Page
     {
         private readonly IRegionManager _regionManager;
-        private readonly IStateManager _stateManager; // Store StateManager for navigation state updates (Phase 4: CoreServices.State)
+        private readonly IStateManager _stateManager; // Store StateManager for navigation state updates
         private ToggleButtonHelper? ToggleButtonHelper;
 
         /// <summary>
@@ -24,14 +23,14 @@ namespace LandaDex.Marcas.MB
         public mb_list(IRegionManager regionManager, IStateManager stateManager)
         {
             _regionManager = regionManager ?? throw new ArgumentNullException(nameof(regionManager));
-            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager)); // Required for navigation state tracking (Phase 4: CoreServices.State)
+            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager)); // Required for navigation state tracking
             InitializeComponent();
             ToggleButtonHelper = new ToggleButtonHelper(mb_transmissao_btn, mb_ecu_btn);
         }
 
         /// <summary>
         /// Obsolete parameterless constructor for backward compatibility with old AppForm navigation
-        /// DevelopmentGuide: Use constructor with IRegionManager for Prism navigation
+        /// Use constructor with IRegionManager for Prism navigation
         /// </summary>
         [Obsolete("AppForm legado")]
         public mb_list()
@@ -46,7 +45,7 @@ namespace LandaDex.Marcas.MB
         private void OnMB_TCM_Click(object sender, RoutedEventArgs e)
         {
             /* ========================================================================
-             * UpdateNavigationState (Phase 4: Migrado para CoreServices.State)
+             * UpdateNavigationState
              * ═══════════════════════════════════════════════════════════════════════
              * Rastreia navegação para validação preventiva
              * Código: C#(MB)
@@ -66,7 +65,7 @@ namespace LandaDex.Marcas.MB
         private void OnMB_ECU_Click(object sender, RoutedEventArgs e)
         {
             /* ========================================================================
-             * UpdateNavigationState (Phase 4: Migrado para CoreServices.State)
+             * UpdateNavigationState
              * ═══════════════════════════════════════════════════════════════════════
              * Rastreia navegação para validação preventiva
              * Código: C#(MB)
@@ -86,13 +85,12 @@ namespace LandaDex.Marcas.MB
         /// <summary>
         /// Atualiza o estado de navegação para rastreamento (navigation state tracking)
         /// Mantém NavigationState atualizado para uso por ValidationPage e outros componentes
-        /// Phase 4: Migrado de SessionState para CoreServices.State.IStateManager
         /// </summary>
         private void UpdateNavigationState(string system, string? module = null)
         {
             try
             {
-                // Phase 4: Use new CoreServices.State pattern with helper method
+                // Use new CoreServices.State pattern with helper method
                 var navigationState = _stateManager.Navigation;
                 navigationState.Brand = "Mercedes-Benz";
                 navigationState.System = system;

@@ -13,12 +13,11 @@ namespace LandaDex.Marcas.MB.TCM
 {
     /// <summary>
     /// Tela de lista do Mercedes Benz TCM.
-    /// MIGRAÇÃO MVVM Phase 7: Convertida de AppForm Loader para Prism Module Loader
     /// </summary>
     public partial class mb_tcm_list : Page
     {
         private readonly IRegionManager _regionManager;
-        private readonly IStateManager _stateManager; // Store StateManager for navigation state updates (Phase 4: CoreServices.State)
+        private readonly IStateManager _stateManager; // Store StateManager for navigation state updates
         private ToggleButtonHelper toggleButtonHelper;
 
         /// <summary>
@@ -27,14 +26,14 @@ namespace LandaDex.Marcas.MB.TCM
         public mb_tcm_list(IRegionManager regionManager, IStateManager stateManager)
         {
             _regionManager = regionManager ?? throw new ArgumentNullException(nameof(regionManager));
-            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager)); // Required for navigation state tracking (Phase 4: CoreServices.State)
+            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager)); // Required for navigation state tracking
             InitializeComponent();
             toggleButtonHelper = new ToggleButtonHelper();
         }
 
         /// <summary>
         /// Obsolete parameterless constructor for backward compatibility with old AppForm navigation
-        /// DevelopmentGuide: Use constructor with IRegionManager for Prism navigation
+        /// Use constructor with IRegionManager for Prism navigation
         /// </summary>
         [Obsolete("AppForm legado")]
         public mb_tcm_list()
@@ -51,7 +50,7 @@ namespace LandaDex.Marcas.MB.TCM
         private void OnFDCT2Click(object sender, RoutedEventArgs e)
         {
             /* ========================================================================
-             * UpdateNavigationState (Phase 4: Migrado para CoreServices.State)
+             * UpdateNavigationState
              * ═══════════════════════════════════════════════════════════════════════
              * Rastreia navegação para validação preventiva
              * Código: C#(MB)
@@ -71,13 +70,12 @@ namespace LandaDex.Marcas.MB.TCM
         /// <summary>
         /// Atualiza o estado de navegação para rastreamento (navigation state tracking)
         /// Mantém NavigationState atualizado para uso por ValidationPage e outros componentes
-        /// Phase 4: Migrado de SessionState para CoreServices.State.IStateManager
         /// </summary>
         private void UpdateNavigationState(string moduleModel)
         {
             try
             {
-                // Phase 4: Use new CoreServices.State pattern with helper method
+                // Use new CoreServices.State pattern with helper method
                 var navigationState = _stateManager.Navigation;
                 navigationState.Brand = "Mercedes-Benz";
                 navigationState.System = "TCM";

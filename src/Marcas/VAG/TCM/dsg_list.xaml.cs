@@ -13,12 +13,11 @@ namespace LandaDex.Marcas.VAG.TCM
 {
     /// <summary>
     /// Lógica for dsg_list.xaml
-    /// MIGRAÇÃO MVVM: Convertida de AppForm Loader para Prism Module Loader
     /// </summary>
     public partial class DSG_list : Page
     {
         private readonly IRegionManager _regionManager;
-        private readonly IStateManager _stateManager; // Store StateManager for navigation state updates (Phase 4: CoreServices.State)
+        private readonly IStateManager _stateManager; // Store StateManager for navigation state updates
         private SharedViewModel? _viewModel;
         private ToggleButtonHelper? _toggleButtonHelper;
 
@@ -28,7 +27,7 @@ namespace LandaDex.Marcas.VAG.TCM
         public DSG_list(IRegionManager regionManager, IStateManager stateManager)
         {
             _regionManager = regionManager ?? throw new ArgumentNullException(nameof(regionManager));
-            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager)); // Required for navigation state tracking (Phase 4: CoreServices.State)
+            _stateManager = stateManager ?? throw new ArgumentNullException(nameof(stateManager)); // Required for navigation state tracking
             InitializeComponent();
             _viewModel = new SharedViewModel();
             _toggleButtonHelper = new ToggleButtonHelper(dq200_btn, dq250_btn, dq200g2_btn);
@@ -36,7 +35,7 @@ namespace LandaDex.Marcas.VAG.TCM
 
         /// <summary>
         /// Obsolete parameterless constructor for backward compatibility with old AppForm navigation
-        /// DevelopmentGuide: Use constructor with IRegionManager for Prism navigation
+        /// Use constructor with IRegionManager for Prism navigation
         /// </summary>
         [Obsolete("AppForm legado")]
         public DSG_list()
@@ -105,13 +104,12 @@ namespace LandaDex.Marcas.VAG.TCM
         /// <summary>
         /// Atualiza o estado de navegação para rastreamento (navigation state tracking)
         /// Mantém NavigationState atualizado para uso por ValidationPage e outros componentes
-        /// Phase 4: Migrado de SessionState para CoreServices.State.IStateManager
         /// </summary>
         private void UpdateNavigationState(string dsgModel)
         {
             try
             {
-                // Phase 4: Use new CoreServices.State pattern with helper method
+                // Use new CoreServices.State pattern with helper method
                 var navigationState = _stateManager.Navigation;
                 navigationState.Brand = "VAG";
                 navigationState.System = "TCM";

@@ -10,7 +10,7 @@ namespace LandaDex.Marcas.VAG.TCM
     /// <summary>
     /// Lógica de interação para Dsg_pinout.xaml
     /// 
-    /// MIGRAÇÃO MVVM: Recebe DsgPinoutViewModel via constructor injection
+    /// Recebe DsgPinoutViewModel via constructor injection
     /// </summary>
     public partial class dsg_pinout : Page
     {

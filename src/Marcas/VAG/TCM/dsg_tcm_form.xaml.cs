@@ -12,8 +12,8 @@ namespace LandaDex.Marcas.VAG.TCM
 {
     /// <summary>
     /// Página do TCM - Gearbox Control Unit
-    /// MIGRAÇÃO MVVM: Implementando Prism INavigationAware para padrão de Regiões
-    /// DevelopmentGuide: Recebe SharedViewModel via INavigationAware.OnNavigatedTo()
+    /// Implementando Prism INavigationAware para padrão de Regiões
+    /// Recebe SharedViewModel via INavigationAware.OnNavigatedTo()
     /// </summary>
     public partial class dsg_tcm_form : Page, IHasInnerNavigation, INavigationAware
     {
@@ -41,7 +41,7 @@ namespace LandaDex.Marcas.VAG.TCM
         #region INavigationAware
 
         /// <summary>
-        /// Recebe SharedViewModel via navegação Prism (DevelopmentGuide Padrão 2)
+        /// Recebe SharedViewModel via navegação Prism
         /// </summary>
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
@@ -50,7 +50,7 @@ namespace LandaDex.Marcas.VAG.TCM
                 _viewModel = navigationContext.Parameters.GetValue<SharedViewModel>("ViewModel");
                 this.DataContext = _viewModel;
                 
-                // DevelopmentGuide Padrão 7: Resetar para "Gerar Arquivo" sempre que entrar por navegação
+                // Resetar para "Gerar Arquivo" sempre que entrar por navegação
                 MainTabControl.SelectedIndex = 0;
                 _viewModel.ResetVinText();
                 NavigateToDatabasePage();
@@ -85,7 +85,7 @@ namespace LandaDex.Marcas.VAG.TCM
                 switch (tabHeaderText)
                 {
                     case "Gerar Arquivo":
-                        // DevelopmentGuide Padrão 7: Resetar para "Preencher" ao entrar em Gerar Arquivo
+                        // Resetar para "Preencher" ao entrar em Gerar Arquivo
                         _viewModel!.ResetVinText();
                         NavigateToDatabasePage();
                         break;

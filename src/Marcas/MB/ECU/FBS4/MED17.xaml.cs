@@ -7,7 +7,7 @@ namespace LandaDex.Marcas.MB.ECU.FBS4
     /// <summary>
     /// Lógica de interação para MED17.xaml
     /// 
-    /// MIGRAÇÃO MVVM: Recebe Med17ViewModel via constructor injection
+    /// Recebe Med17ViewModel via constructor injection
     /// </summary>
     public partial class MED17 : Page
     {

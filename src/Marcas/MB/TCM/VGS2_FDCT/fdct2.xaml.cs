@@ -9,7 +9,7 @@ namespace LandaDex.Marcas.MB.TCM.VGS2_FDCT
     /// <summary>
     /// Lógica de interação para fdct2.xaml
     /// 
-    /// MIGRAÇÃO MVVM: Recebe FDCT2ViewModel via constructor injection
+    /// Recebe FDCT2ViewModel via constructor injection
     /// </summary>
     public partial class fdct2 : Page
     {
