@@ -184,8 +184,7 @@ namespace LandaDex.ViewModels.MB
 
         private void ProcessAsciiBlocks(byte[] blocochassis)
         {
-            var asciiString = System.Text.Encoding.ASCII.GetString(blocochassis.ToArray());
-            VinDisplay = asciiString;
+            VinDisplay = System.Text.Encoding.ASCII.GetString(blocochassis);
         }
 
         private void AtualizarEstadoBotao()
