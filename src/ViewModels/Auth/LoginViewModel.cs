@@ -22,7 +22,7 @@ using Prism.Regions;
 namespace LandaDex.ViewModels.Auth
 {
     /// <summary>
-    /// ViewModel para LoginView - Versão Final com Dialog Separado
+    /// ViewModel para LoginView
     /// </summary>
     public class LoginViewModel : BaseViewModel, INavigationAware
     {
