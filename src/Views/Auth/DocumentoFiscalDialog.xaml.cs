@@ -414,7 +414,7 @@ public partial class DocumentoFiscalDialog : Window
         if (string.IsNullOrWhiteSpace(CidadeTextBox.Text))
         {
             LoadingCepPanel.Visibility = Visibility.Visible;
-            var (ok, logradouro, bairro, cidade, ibge, uf, _2) = await ConsultarCepAsync(cepClean);
+            var (ok, logradouro, bairro, cidade, ibge, uf, _) = await ConsultarCepAsync(cepClean);
             LoadingCepPanel.Visibility = Visibility.Collapsed;
             if (ok)
             {
