@@ -90,12 +90,9 @@ namespace LandaDex.Views.Shell
         {
             try
             {
-                var cotaLabel = lblCota;
-                var cotaProgressBar = progressBarCota;
-                
-                if (cotaLabel != null && cotaProgressBar != null)
+                if (lblCota != null && progressBarCota != null)
                 {
-                    await UIHelper.AtualizarDadosUsuario(cotaLabel, cotaProgressBar);
+                    await UIHelper.AtualizarDadosUsuario(lblCota, progressBarCota);
                 }
             }
             catch (Exception)
